@@ -32,6 +32,17 @@ public class FormattingTests
     }
 
     [Fact]
+    public void NumbersAndSearchDates()
+    {
+        Assert.Equal(12, data.toInt("12"));
+        Assert.Equal(0, data.toInt("12a"));
+        Assert.Equal(2.5, data.toDbl("2.5"));
+        Assert.Equal(0, data.toDbl(""));
+        Assert.Equal("'12/1/2026'", data.searchDate("2026-12-01"));
+        Assert.Equal("#12/1/2026#", new myDataAccess("Data Source=C:\\alarm.MDB").searchDate("12/01/2026"));
+    }
+
+    [Fact]
     public void LettersFolderUsesLastTwoDigitsAndCompanyFolder()
     {
         Assert.Equal("L:\\ALARMED\\45\\AR12345", data.getDirectory(" AR12345 ", "AR", "L:"));
