@@ -27,6 +27,11 @@ public partial class myReports
             {
                 ADD1 = " AND ALARM_LICENSES.LocationType = '" + mLocationType.Replace("'", "''") + "' ";
             }
+            if (!mAgency1.Equals("<ALL>"))
+            {
+                AGENCY1 = " AND ALARM_LICENSES.Agency = '" + mAgency1.Replace("'", "''") + "' ";
+                AGENCY2 = " AND ALARM_ACTIONS.Agency = '" + mAgency1.Replace("'", "''") + "' ";
+            }
             if (mACLimit.Equals(""))
             {
                 SQL = "SELECT ALARM_ACTIONS.AlarmNo, ALARM_ACTIONS.LicType, ALARM_LICENSES.Agency, Count(ALARM_ACTIONS.CaseNo) As tCnt, SUM(ALARM_ACTIONS.charge) as TCharged, SUM(Charge - ((Payment - Refund) + Adjudication)) As tOwed FROM ALARM_ACTIONS, ALARM_LICENSES WHERE ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " + AGENCY1 + ADD1 + ADD2 + COUNTED + " AND ALARM_ACTIONS.incidentDate BETWEEN '" + FROMDATE + "' AND '" + THRUDATE + "' GROUP by ALARM_ACTIONS.alarmNo, ALARM_ACTIONS.LicType, ALARM_LICENSES.Agency HAVING Count(ALARM_ACTIONS.CaseNo) >= " + MINIMUM + " ORDER BY Count(ALARM_ACTIONS.CaseNo) DESC";
@@ -76,7 +81,7 @@ public partial class myReports
             rtTop.Cells[1, 0].Text = "Thru:";
             rtTop.Cells[1, 1].Text = dtThru;
             rtTop.Cells[2, 0].Text = "Agency";
-            rtTop.Cells[2, 1].Text = conn.getAgencyFullName(AGENCY1);
+            rtTop.Cells[2, 1].Text = conn.getAgencyFullName(mAgency1);
             rtTop.Cells[3, 0].Text = "Location";
             rtTop.Cells[3, 1].Text = mLocationType;
             Report.Body.Children.Add(rtTop);

@@ -25,12 +25,18 @@ public static class TestDb
         return new myDataAccess("Provider=SQLOLEDB;Data Source=" + NewFile("AlarmPermits.sql"));
     }
 
-    public static bool AddPermit(myDataAccess d, string mAlarmNo, string mLast, string mFirst, string mStatus, string mLocation, string mMonitoredBy)
+    public static bool AddPermit(myDataAccess d, string mAlarmNo, string mLast, string mFirst, string mStatus, string mLocation, string mMonitoredBy, string mAgency = "<Default>")
     {
-        return d.addLicenseRecordFull("<Default>", mAlarmNo, mLast, mFirst, "", "100", "N", "Main", "St", "",
+        return d.addLicenseRecordFull(mAgency, mAlarmNo, mLast, mFirst, "", "100", "N", "Main", "St", "",
             "", "Austin", "TX", "78701", "(512) 555-0100", "", mStatus, mLocation,
             mMonitoredBy, "", "", "", "", "1/5/2026", "1/5/2027", "", "", "", "", "", "", "", "", "", "", "", "",
             0, 0, 0, 0, 0, 0, "", "", "", "", "", "", "", "", "", "Burglar", 0);
+    }
+
+    public static void AddContact(myDataAccess d, string mAlarmNo, string mPersonType, string mLast, string mFirst, string mPhone1)
+    {
+        d.addRelatedNameRecord("<Default>", mAlarmNo, mPersonType, "AR", mLast, mFirst, "", "5", "", "Elm", "St", "",
+            "", "Austin", "TX", "78701", mPhone1, "", "", "", 0, "", "", "", "", "", "", "", "", "", "", "", 0, "", "", "", "", "");
     }
 
     public static void AddCompany(myDataAccess d, string mAlarmNo, string mName, string mStatus)

@@ -9,8 +9,6 @@ using C1.C1Preview;
 
 public partial class myReports
 {
-    protected C1.C1Preview.C1PrintDocument Report;
-
     private static string mFontName = "Times New Roman";
     protected struct tCats
     {
@@ -27,8 +25,8 @@ public partial class myReports
             if (!long.TryParse(mHearingNo, out mHearingNum))
                 return "";
 
-            string mLicType = data.getOneField("SELECT LicType FROM ALARM_HEARINGS WHERE HearingNo = " + mHearingNo, false);
-            string mAlarmNo = data.getOneField("SELECT AlarmNo FROM ALARM_HEARINGS WHERE HearingNo = " + mHearingNo, false);
+            string mLicType = data.getOneField("SELECT LicType FROM ALARM_HEARINGS WHERE HearingNumber = " + mHearingNo, false);
+            string mAlarmNo = data.getOneField("SELECT AlarmNo FROM ALARM_HEARINGS WHERE HearingNumber = " + mHearingNo, false);
             string mAlarmNoSql = (mAlarmNo ?? "").Replace("'", "''");
 
             Font HeadFont = new Font(mFontName, 12, FontStyle.Bold);

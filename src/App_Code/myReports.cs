@@ -189,8 +189,8 @@ public partial class myReports
                 rtBdy.Cells[r, 0].RenderObject = txt;
 
                 rtBdy.Cells[r, 1].Text = mLName;
-                rtBdy.Cells[r, 3].Text = mStatus;
-                rtBdy.Cells[r, 2].Text = dr["LetterType"].ToString();
+                rtBdy.Cells[r, 2].Text = mStatus;
+                rtBdy.Cells[r, 3].Text = dr["LetterType"].ToString();
                 rtBdy.Cells[r, 4].Text = d.currency(dr["tCharged"].ToString());
                 rtBdy.Cells[r, 5].Text = d.currency(dr["tOwed"].ToString());
                 r++;

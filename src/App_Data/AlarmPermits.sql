@@ -20,6 +20,7 @@ CREATE TABLE ALARM_COMPANIES (
   Agency TEXT, AlarmNo TEXT PRIMARY KEY, CompanyName TEXT, CurrentStatus TEXT, StatusDate DATETIME,
   StrNum TEXT, FullStreet TEXT, Suite TEXT, City TEXT, State TEXT, Zip TEXT, Phone1 TEXT, Phone2 TEXT, email TEXT,
   Comments TEXT, [Password] TEXT, NoResponseDateSet DATETIME, SuspensionDateSet DATETIME, RevokedDateSet DATETIME,
+  DateIssued DATETIME, DateExpires DATETIME, Escrow DOUBLE DEFAULT 0,
   created DATETIME, updated DATETIME, createdby TEXT, updatedby TEXT
 );
 CREATE TABLE ALARM_ACTIONS (
@@ -31,7 +32,7 @@ CREATE TABLE ALARM_ACTIONS (
   Invoices TEXT, HasInvoices INTEGER DEFAULT 0, IncidentDate DATETIME, ignoreAlarm INTEGER DEFAULT 0,
   validAlarm INTEGER DEFAULT 0, alarmCount INTEGER DEFAULT 0, LinkedInvoiceNo INTEGER DEFAULT 0, HearingNo INTEGER DEFAULT 0,
   inAbeyance INTEGER DEFAULT 0, CurrentStatus TEXT, PaymentRecNo INTEGER DEFAULT 0, exempt INTEGER DEFAULT 0,
-  adjudicationgranted INTEGER DEFAULT 0, LastDelinquentDays INTEGER DEFAULT 0,
+  adjudicationgranted INTEGER DEFAULT 0, LastDelinquentDays INTEGER DEFAULT 0, ARInfoForAC TEXT,
   created DATETIME, updated DATETIME, createdby TEXT, updatedby TEXT
 );
 CREATE TABLE ALARM_PAYMENTS (
@@ -57,14 +58,15 @@ CREATE TABLE ALARM_TRAIL_AUDIT (
   RecordType TEXT, DateCreated DATETIME, TimeCreated TEXT, CreatedBy TEXT, Notes TEXT
 );
 CREATE TABLE LU2_VALUES (
-  AutoCount1 INTEGER PRIMARY KEY AUTOINCREMENT, Agency TEXT, Search1 TEXT, Search2 TEXT, Search3 TEXT, Text1 TEXT
+  AutoCount1 INTEGER PRIMARY KEY AUTOINCREMENT, Agency TEXT, Search1 TEXT, Search2 TEXT, Search3 TEXT, Text1 TEXT,
+  Notes TEXT, iValue2 INTEGER, iValue3 INTEGER
 );
 CREATE TABLE LU2_DEFAULT (
   Agency TEXT PRIMARY KEY, ARPrefix TEXT, NextARNumber INTEGER, ACPrefix TEXT, NextACNumber INTEGER,
   TempARPrefix TEXT, TempARNumber INTEGER
 );
 CREATE TABLE LU2_ALARM_LETTERS (
-  Agency TEXT, LetterType TEXT PRIMARY KEY, SendTo TEXT, Charge DOUBLE DEFAULT 0, MarkLetterAsSent INTEGER DEFAULT 0,
+  Agency TEXT, LetterType TEXT PRIMARY KEY, LetterUse TEXT, MacroGroup TEXT, SendTo TEXT, Charge DOUBLE DEFAULT 0, MarkLetterAsSent INTEGER DEFAULT 0,
   NotifyInDays INTEGER DEFAULT 0, SetNoResponseFlag INTEGER DEFAULT 0, SetSuspensionFlag INTEGER DEFAULT 0,
   SetRevokedFlag INTEGER DEFAULT 0, ClearNoResponseFlag INTEGER DEFAULT 0, ClearSuspensionFlag INTEGER DEFAULT 0,
   ClearRevokedFlag INTEGER DEFAULT 0
@@ -74,4 +76,21 @@ CREATE TABLE LU2_ALARM_LETTERS_CHANGES (
 );
 CREATE TABLE LU2_ALARM_LETTERS_LINKS (
   AutoCount1 INTEGER PRIMARY KEY AUTOINCREMENT, Agency TEXT, LetterType TEXT, LetterTypeLink TEXT
+);
+CREATE TABLE ALARM_RESPONSES (
+  AutoCount1 INTEGER PRIMARY KEY AUTOINCREMENT, Agency TEXT, CaseNo TEXT, AlarmNo TEXT, IncidentType TEXT, Clearance TEXT,
+  IncidentDate DATETIME, IncidentTime TEXT, IncidentLocation TEXT, FullAddress TEXT, IgnoreAlarm INTEGER DEFAULT 0,
+  created DATETIME, updated DATETIME
+);
+CREATE TABLE ALARM_HEARINGS (
+  HearingNumber INTEGER PRIMARY KEY AUTOINCREMENT, Agency TEXT, AlarmNo TEXT, LicType TEXT,
+  HearingDate DATETIME, HearingTime TEXT, Comments TEXT, created DATETIME, updated DATETIME
+);
+CREATE TABLE ALARM_HEARINGS_INVOICES (
+  AutoCount1 INTEGER PRIMARY KEY AUTOINCREMENT, HearingNumber INTEGER, InvoiceNo INTEGER, CaseNo TEXT,
+  Charged DOUBLE DEFAULT 0, Adjudicated DOUBLE DEFAULT 0, Refunded DOUBLE DEFAULT 0, AdjudicationGranted INTEGER DEFAULT 0,
+  InvoiceNoComments TEXT
+);
+CREATE TABLE LU2_LICENSE_FEE (
+  AutoCount1 INTEGER PRIMARY KEY AUTOINCREMENT, Agency TEXT, LicenseType TEXT
 );

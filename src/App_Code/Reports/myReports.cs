@@ -121,7 +121,7 @@ public partial class myReports
             table.Cols[3].Width = new C1.C1Preview.Unit(2000, UnitTypeEnum.Twip);
 
             table.Cells[0, 0].Text = "Agency:";
-            table.Cells[0, 1].Text = ds.getAgencyFullName(mAgency);
+            table.Cells[0, 1].Text = ds.getAgencyFullName(mAgency1);
 
             table.Cells[1, 0].Text = "Inc Date From:";
             table.Cells[1, 1].Text = dtFrom;

@@ -394,6 +394,7 @@ public partial class myReports
 
             C1.C1Preview.C1LinkTargetUser mR2 = new C1.C1Preview.C1LinkTargetUser();
 
+            mt2.Cells[mDataValueRows, 0].RenderObject = mText4;
             for (jj = 0; jj <= jx; jj++)
             {
                 mTemp = "a" + System.Convert.ToString(jj + 1);

@@ -303,7 +303,7 @@ public partial class myReports
         // Reports csv file in mACLimit non-blank
         if (!mACLimit.Equals(""))
         {
-            string mCSV = mPDFPath.ToUpper().Replace(".PDF", ".CSV");
+            string mCSV = System.Text.RegularExpressions.Regex.Replace(mPDFPath, "\\.PDF", ".CSV", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             TextWriter mSW = new StreamWriter(mCSV);
             mSW.Write(mCSVout.ToString());
             mSW.Close();
