@@ -13,6 +13,7 @@ using System.Data.OleDb;
 		public myRegForm(myDataAccess d,string mXMLPath,string mFileName)
 		{
             data = d;
+            _xmlPath = mXMLPath;
 			try
 			{
                 _wr = new C1.Web.C1WebReport.C1WebReport();
@@ -26,6 +27,7 @@ using System.Data.OleDb;
 		public bool bIsReady;
 		private myDataAccess data;
 		private C1.Web.C1WebReport.C1WebReport _wr;
+		private string _xmlPath;
 
 		private static string sqlText(string v)
 		{
@@ -52,6 +54,7 @@ using System.Data.OleDb;
 			string r = "";
 			try
 			{
+				_wr.Report.Load(_xmlPath, mFormName);
 				r = _wr.Report.Fields["NextPageName"].Text;
             }
 			catch
