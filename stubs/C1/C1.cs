@@ -105,12 +105,12 @@ namespace C1.Web.C1WebReport
 
 namespace C1.C1Preview
 {
-    public enum UnitTypeEnum { Document, Twip, Twips, TwipsPerInch, Inch, Point, Mm, Cm, Pixel }
-    public enum AlignHorzEnum { Left, Center, Right, Justify }
-    public enum SplitBehaviorEnum { Never, SplitIfNeeded, SplitIfLarge }
+    public enum UnitTypeEnum { Document, Twip, Twips, TwipsPerInch }
+    public enum AlignHorzEnum { Left, Center, Right }
+    public enum SplitBehaviorEnum { Auto, SplitIfNeeded }
     public enum PageBreakBehaviorEnum { Auto, MustBreak, BeforeStart }
-    public enum BreakEnum { None, Page, Column, Line }
-    public enum FontHandling { NonLocalizationSupport, Default }
+    public enum BreakEnum { None, Page }
+    public enum FontHandling { Default, NonLocalizationSupport }
     public enum RefreshModeEnum { Auto, NoRefresh, Reload, ReloadDocumentInfo, ForceRefresh }
 
     public struct Unit
@@ -201,7 +201,6 @@ namespace C1.C1Preview
         public RenderText() { }
         public RenderText(string text) { Text = text ?? ""; }
         public RenderText(string text, AlignHorzEnum align) : this(text) { Style.TextAlignHorz = align; }
-        public RenderText(string text, Font font) : this(text) { Style.Font = font; }
 
         internal static void Split(string text, List<string> lines)
         {
@@ -244,7 +243,7 @@ namespace C1.C1Preview
     public class TableCell
     {
         private RenderObject _renderObject;
-        public int SpanCols = 1, SpanRows = 1;
+        public int SpanCols = 1;
         public Style Style = new Style();
 
         public string Text
@@ -328,11 +327,6 @@ namespace C1.C1Preview
                 if (!Items.TryGetValue(i, out r)) { r = new TableRow(); Items[i] = r; }
                 return r;
             }
-        }
-
-        public int Count
-        {
-            get { return _table.RowCount; }
         }
 
         // count new rows at index: the rows from there move down

@@ -28,7 +28,7 @@ namespace System.Data.OleDb
         VarChar
     }
 
-    public sealed class OleDbConnection : IDisposable
+    public sealed class OleDbConnection
     {
         private string _connectionString;
         internal SqliteConnection Sqlite;
@@ -36,16 +36,6 @@ namespace System.Data.OleDb
         public OleDbConnection(string connectionString)
         {
             _connectionString = connectionString ?? "";
-        }
-
-        public string ConnectionString
-        {
-            get { return _connectionString; }
-        }
-
-        public ConnectionState State
-        {
-            get { return Sqlite == null ? ConnectionState.Closed : ConnectionState.Open; }
         }
 
         // the file named by Data Source, whatever the provider
@@ -76,11 +66,6 @@ namespace System.Data.OleDb
             Sqlite.Close();
             Sqlite.Dispose();
             Sqlite = null;
-        }
-
-        public void Dispose()
-        {
-            Close();
         }
     }
 
@@ -124,14 +109,9 @@ namespace System.Data.OleDb
             Items.Add(p);
             return p;
         }
-
-        public int Count
-        {
-            get { return Items.Count; }
-        }
     }
 
-    public sealed class OleDbCommand : IDisposable
+    public sealed class OleDbCommand
     {
         private static readonly Regex DateLiteral = new Regex(
             @"^\d{1,2}/\d{1,2}/\d{4}( \d{1,2}:\d{2}(:\d{2})?( ?[AaPp][Mm])?)?$");
@@ -270,11 +250,6 @@ namespace System.Data.OleDb
             }
         }
 
-        public OleDbDataReader ExecuteReader()
-        {
-            return ExecuteReader(CommandBehavior.Default);
-        }
-
         public OleDbDataReader ExecuteReader(CommandBehavior behavior)
         {
             using (SqliteCommand cmd = Prepare())
@@ -285,14 +260,10 @@ namespace System.Data.OleDb
                 return ret;
             }
         }
-
-        public void Dispose()
-        {
-        }
     }
 
     // Holds the rows that the query returned, so that no lock stays on the database file.
-    public sealed class OleDbDataReader : IDisposable
+    public sealed class OleDbDataReader
     {
         private readonly string[] _names;
         private readonly List<object[]> _rows = new List<object[]>();
@@ -338,11 +309,6 @@ namespace System.Data.OleDb
             get { return _names.Length; }
         }
 
-        public bool IsClosed
-        {
-            get { return _closed; }
-        }
-
         public bool Read()
         {
             if (_closed) { throw new InvalidOperationException("Invalid attempt to Read when reader is closed."); }
@@ -383,14 +349,9 @@ namespace System.Data.OleDb
             _closed = true;
             if (CloseWith != null) { CloseWith.Close(); CloseWith = null; }
         }
-
-        public void Dispose()
-        {
-            Close();
-        }
     }
 
-    public sealed class OleDbDataAdapter : IDisposable
+    public sealed class OleDbDataAdapter
     {
         private readonly string _sql;
         private readonly string _connectionString;
@@ -407,7 +368,7 @@ namespace System.Data.OleDb
             conn.Open();
             try
             {
-                OleDbDataReader r = new OleDbCommand(_sql, conn).ExecuteReader();
+                OleDbDataReader r = new OleDbCommand(_sql, conn).ExecuteReader(CommandBehavior.Default);
                 for (int i = 0; i < r.FieldCount; i++)
                 {
                     if (dataTable.Columns.Contains(r.GetName(i))) { continue; }
@@ -433,10 +394,6 @@ namespace System.Data.OleDb
             {
                 conn.Close();
             }
-        }
-
-        public void Dispose()
-        {
         }
     }
 }
