@@ -36,17 +36,23 @@ public class myDoubleMetaphone
 
     private bool IsVowel(int mPos)
     {
-        return "AEIOUY".IndexOf(Letter(mPos)) > -1 && Letter(mPos) != '\0';
+        return "AEIOUY".IndexOf(Letter(mPos)) > -1;
     }
 
     private bool IsSlavoGermanic()
     {
-        return mWord.IndexOf('W') > -1 || mWord.IndexOf('K') > -1 || mWord.IndexOf("CZ") > -1 || mWord.IndexOf("WITZ") > -1;
+        return mWord.IndexOf('W') > -1 || mWord.IndexOf('K') > -1 || mWord.IndexOf("CZ") > -1;
     }
 
     private bool IsGermanic()
     {
         return At(0, "VAN ", "VON ", "SCH");
+    }
+
+    // the position after the letter at mPos, and after its twin when one of aTwins follows it
+    private int Past(int mPos, params string[] aTwins)
+    {
+        return mPos + (At(mPos + 1, aTwins) ? 2 : 1);
     }
 
     private void Add(string m)
@@ -79,7 +85,7 @@ public class myDoubleMetaphone
                     break;
                 case 'B':
                     Add("P");
-                    i += Letter(i + 1) == 'B' ? 2 : 1;
+                    i = Past(i, "B");
                     break;
                 case '\u00C7':
                     Add("S");
@@ -99,7 +105,7 @@ public class myDoubleMetaphone
                     break;
                 case 'F':
                     Add("F");
-                    i += Letter(i + 1) == 'F' ? 2 : 1;
+                    i = Past(i, "F");
                     break;
                 case 'G':
                     i = DoG(i, bSlavo);
@@ -120,15 +126,15 @@ public class myDoubleMetaphone
                     else if (IsVowel(i - 1) && !bSlavo && (Letter(i + 1) == 'A' || Letter(i + 1) == 'O')) { Add("J"); }
                     else if (i == mLast) { Add("J"); }
                     else if (!At(i + 1, "L", "T", "K", "S", "N", "M", "B", "Z") && !At(i - 1, "S", "K", "L")) { Add("J"); }
-                    i += Letter(i + 1) == 'J' ? 2 : 1;
+                    i = Past(i, "J");
                     break;
                 case 'K':
                     Add("K");
-                    i += Letter(i + 1) == 'K' ? 2 : 1;
+                    i = Past(i, "K");
                     break;
                 case 'L':
                     Add("L");
-                    i += Letter(i + 1) == 'L' ? 2 : 1;
+                    i = Past(i, "L");
                     break;
                 case 'M':
                     Add("M");
@@ -137,7 +143,7 @@ public class myDoubleMetaphone
                     break;
                 case 'N':
                     Add("N");
-                    i += Letter(i + 1) == 'N' ? 2 : 1;
+                    i = Past(i, "N");
                     break;
                 case '\u00D1':
                     Add("N");
@@ -145,16 +151,16 @@ public class myDoubleMetaphone
                     break;
                 case 'P':
                     if (Letter(i + 1) == 'H') { Add("F"); i += 2; }
-                    else { Add("P"); i += At(i + 1, "P", "B") ? 2 : 1; }
+                    else { Add("P"); i = Past(i, "P", "B"); }
                     break;
                 case 'Q':
                     Add("K");
-                    i += Letter(i + 1) == 'Q' ? 2 : 1;
+                    i = Past(i, "Q");
                     break;
                 case 'R':
                     // a French ending such as Rogier: the R is silent
                     if (!(i == mLast && !bSlavo && At(i - 2, "IE") && !At(i - 4, "ME", "MA"))) { Add("R"); }
-                    i += Letter(i + 1) == 'R' ? 2 : 1;
+                    i = Past(i, "R");
                     break;
                 case 'S':
                     i = DoS(i, bSlavo);
@@ -167,11 +173,11 @@ public class myDoubleMetaphone
                         else { Add("0"); }
                         i += 2;
                     }
-                    else { Add("T"); i += At(i + 1, "T", "D") ? 2 : 1; }
+                    else { Add("T"); i = Past(i, "T", "D"); }
                     break;
                 case 'V':
                     Add("F");
-                    i += Letter(i + 1) == 'V' ? 2 : 1;
+                    i = Past(i, "V");
                     break;
                 case 'W':
                     if (At(i, "WR")) { Add("R"); i += 2; break; }
@@ -181,11 +187,11 @@ public class myDoubleMetaphone
                     break;
                 case 'X':
                     if (!(i == mLast && (At(i - 3, "IAU", "EAU") || At(i - 2, "AU", "OU")))) { Add("KS"); }
-                    i += At(i + 1, "C", "X") ? 2 : 1;
+                    i = Past(i, "C", "X");
                     break;
                 case 'Z':
                     if (Letter(i + 1) == 'H') { Add("J"); i += 2; }
-                    else { Add("S"); i += Letter(i + 1) == 'Z' ? 2 : 1; }
+                    else { Add("S"); i = Past(i, "Z"); }
                     break;
                 default:
                     i++;
@@ -280,7 +286,7 @@ public class myDoubleMetaphone
             return i + 2;
         }
         Add("K");
-        return i + (Letter(i + 1) == 'G' ? 2 : 1);
+        return Past(i, "G");
     }
 
     private int DoS(int i, bool bSlavo)
@@ -296,7 +302,7 @@ public class myDoubleMetaphone
         if ((i == 0 && At(i + 1, "M", "N", "L", "W")) || At(i + 1, "Z"))
         {
             Add("S");
-            return i + (At(i + 1, "Z") ? 2 : 1);
+            return Past(i, "Z");
         }
         if (At(i, "SC"))
         {
@@ -313,6 +319,6 @@ public class myDoubleMetaphone
         }
         // French endings such as Artois: the S is silent
         if (!(i == mLast && At(i - 2, "AI", "OI"))) { Add("S"); }
-        return i + (At(i + 1, "S", "Z") ? 2 : 1);
+        return Past(i, "S", "Z");
     }
 }
