@@ -165,7 +165,7 @@ namespace System.Data.OleDb
                 char c = sql[i];
                 if (c == '\'')
                 {
-                    if (cur.Length > 0) { tokens.Add(cur.ToString()); cur.Length = 0; }
+                    Flush(tokens, cur);
                     int j = i + 1;
                     StringBuilder lit = new StringBuilder();
                     while (j < sql.Length)
@@ -187,7 +187,7 @@ namespace System.Data.OleDb
                     string inner = j > i ? sql.Substring(i + 1, j - i - 1) : "";
                     if (j > i && DateLiteral.IsMatch(inner.Trim()))
                     {
-                        if (cur.Length > 0) { tokens.Add(cur.ToString()); cur.Length = 0; }
+                        Flush(tokens, cur);
                         tokens.Add("'" + DateOrText(inner.Trim()) + "'");
                         i = j + 1;
                     }
@@ -195,13 +195,13 @@ namespace System.Data.OleDb
                 }
                 else if (c == '+')
                 {
-                    if (cur.Length > 0) { tokens.Add(cur.ToString()); cur.Length = 0; }
+                    Flush(tokens, cur);
                     tokens.Add("+");
                     i++;
                 }
                 else { cur.Append(c); i++; }
             }
-            if (cur.Length > 0) { tokens.Add(cur.ToString()); }
+            Flush(tokens, cur);
 
             StringBuilder ret = new StringBuilder();
             for (int t = 0; t < tokens.Count; t++)
@@ -213,6 +213,12 @@ namespace System.Data.OleDb
                 else { ret.Append(tokens[t]); }
             }
             return ret.ToString();
+        }
+
+        // ends the piece of plain text gathered so far
+        private static void Flush(List<string> tokens, StringBuilder cur)
+        {
+            if (cur.Length > 0) { tokens.Add(cur.ToString()); cur.Length = 0; }
         }
 
         // the next piece of text from t in direction step, blanks passed over, is a string literal
@@ -266,8 +272,7 @@ namespace System.Data.OleDb
     public sealed class OleDbDataReader
     {
         private readonly string[] _names;
-        private readonly List<object[]> _rows = new List<object[]>();
-        internal List<object[]> Rows { get { return _rows; } }
+        internal readonly List<object[]> Rows = new List<object[]>();
         private int _current = -1;
         private bool _closed;
         internal OleDbConnection CloseWith;
@@ -280,7 +285,7 @@ namespace System.Data.OleDb
             {
                 object[] row = new object[_names.Length];
                 for (int i = 0; i < row.Length; i++) { row[i] = Value(r, i); }
-                _rows.Add(row);
+                Rows.Add(row);
             }
         }
 
@@ -301,7 +306,7 @@ namespace System.Data.OleDb
 
         public bool HasRows
         {
-            get { return _rows.Count > 0; }
+            get { return Rows.Count > 0; }
         }
 
         public int FieldCount
@@ -312,8 +317,8 @@ namespace System.Data.OleDb
         public bool Read()
         {
             if (_closed) { throw new InvalidOperationException("Invalid attempt to Read when reader is closed."); }
-            if (_current < _rows.Count) { _current++; }
-            return _current < _rows.Count;
+            if (_current < Rows.Count) { _current++; }
+            return _current < Rows.Count;
         }
 
         public string GetName(int i)
@@ -334,8 +339,8 @@ namespace System.Data.OleDb
         {
             get
             {
-                if (_current < 0 || _current >= _rows.Count) { throw new InvalidOperationException("No data exists for the row/column."); }
-                return _rows[_current][i];
+                if (_current < 0 || _current >= Rows.Count) { throw new InvalidOperationException("No data exists for the row/column."); }
+                return Rows[_current][i];
             }
         }
 

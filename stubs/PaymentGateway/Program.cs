@@ -54,22 +54,27 @@ public static class PaymentGateway
         ctx.Response.Close();
     }
 
-    // the reason a payment is declined, or "" when it is approved
-    public static string Decline(string mCard, string mExpMonth, string mExpYear, string mAmount)
+    // the reason a payment is declined, or "" when it is approved; mCode is Authorize.Net's reason code
+    public static string Decline(string mCard, string mExpMonth, string mExpYear, string mAmount, out string mCode)
     {
+        mCode = "6";
         if (!Luhn(mCard)) { return "The credit card number is invalid."; }
         int iMonth, iYear;
+        mCode = "7";
         if (!int.TryParse(mExpMonth, out iMonth) || !int.TryParse(mExpYear, out iYear) || iMonth < 1 || iMonth > 12)
         {
             return "The credit card expiration date is invalid.";
         }
         if (iYear < 100) { iYear += 2000; }
+        mCode = "8";
         if (new DateTime(iYear, iMonth, 1).AddMonths(1) <= DateTime.Today) { return "The credit card has expired."; }
         double dAmount;
+        mCode = "5";
         if (!double.TryParse(mAmount, NumberStyles.Float, CultureInfo.InvariantCulture, out dAmount) || dAmount <= 0)
         {
             return "A valid amount is required.";
         }
+        mCode = "1";
         return "";
     }
 
@@ -104,14 +109,14 @@ public static class PaymentGateway
         {
             return string.Join(d, new[] { "3", "2", "13", "The merchant login ID or password is invalid or the account is inactive.", "", "P", "0" });
         }
-        string mReason = Decline(f["x_card_num"], Month(f["x_exp_date"]), Year(f["x_exp_date"]), f["x_amount"]);
+        string mCode;
+        string mReason = Decline(f["x_card_num"], Month(f["x_exp_date"]), Year(f["x_exp_date"]), f["x_amount"], out mCode);
         if (!mReason.Equals(""))
         {
-            string mCode = mReason.IndexOf("number") > -1 ? "6" : mReason.IndexOf("expired") > -1 ? "8" : mReason.IndexOf("amount") > -1 ? "5" : "7";
             return string.Join(d, new[] { "3", "1", mCode, mReason, "", "P", "0", f["x_description"] ?? "", f["x_amount"] ?? "" });
         }
         string mTransaction = NextTransaction();
-        return string.Join(d, new[] { "1", "1", "1", "This transaction has been approved.", "A" + mTransaction.Substring(mTransaction.Length - 5), "Y",
+        return string.Join(d, new[] { "1", "1", mCode, "This transaction has been approved.", "A" + mTransaction.Substring(mTransaction.Length - 5), "Y",
             mTransaction, f["x_description"] ?? "", f["x_amount"] ?? "" });
     }
 
@@ -122,7 +127,8 @@ public static class PaymentGateway
         XmlNode s = req.SelectSingleNode("/root/data/struct");
         string mAmount = Field(s, "ChargeAmount");
         string mExp = Field(s, "ChargeExpirationMMYY");
-        string mReason = Decline(Field(s, "ChargeAccountNumber"), Month(mExp), Year(mExp), mAmount);
+        string mCode;
+        string mReason = Decline(Field(s, "ChargeAccountNumber"), Month(mExp), Year(mExp), mAmount, out mCode);
         double dAmount;
         double.TryParse(mAmount, NumberStyles.Float, CultureInfo.InvariantCulture, out dAmount);
         bool bApproved = mReason.Equals("");
@@ -162,7 +168,8 @@ public static class PaymentGateway
         {
             return "c=3<br>m=Invalid account or password";
         }
-        string mReason = Decline(f["pac"], f["pax"], f["pap"], f["o"]);
+        string mCode;
+        string mReason = Decline(f["pac"], f["pax"], f["pap"], f["o"], out mCode);
         if (!mReason.Equals(""))
         {
             return "c=3<br>m=" + mReason.TrimEnd('.');
