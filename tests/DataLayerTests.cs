@@ -198,7 +198,6 @@ public class DataLayerTests
     {
         string mPath = TestDb.NewFile("AlarmSchool.sql");
         myDataAccess exam = new myDataAccess("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + mPath);
-        exam.UpdateRecord("INSERT INTO MainSettings (NumberOfQuestions, PassingScore) VALUES (10, 70)");
         data.updateAlarmSchoolSettings("80", "20", mPath);
         Assert.Equal(new[] { "20", "80" }, exam.getXXFields("SELECT NumberOfQuestions, PassingScore FROM MainSettings", 2));
 

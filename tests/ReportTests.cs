@@ -218,6 +218,7 @@ public class ReportTests
         Assert.Contains("Incident Date: | " + Ago(3) + " - " + DateTime.Today.AddDays(-3).DayOfWeek, mText);
         Assert.Contains("IncidentType: | BURG", mText);
         Assert.Contains("Name: | Brown", mText);
+        Assert.Contains("AlarmNo: | AR1\r\nCaseNo: | c-1\r\nFull Address: | 100 N Main St", Text(reports.doCaseNo("c-1", data, mFile)));
         Assert.Equal("", reports.doCaseNo("C-9", data, mFile));
     }
 
