@@ -147,6 +147,8 @@ public class ReportTests
         Assert.Contains("AR1 | Brown, Cy | $40.00 | $105.00\r\nTotals | 1 | $40.00 | $105.00", mText);
         Assert.Contains("AC1 | Acme Alarms | $12.50 | $0.00", mText);
         Assert.Contains("Grand Totals | 2 | $52.50 | $105.00", mText);
+        data.UpdateRecord("UPDATE ALARM_LICENSES Set Escrow = 5 WHERE AlarmNo = 'AR2'");
+        Assert.Contains("AR2 | Gray, Di | $5.00 | $50.00\r\nTotals | 1 | $5.00 | $50.00\r\n\r\nGrand Totals", Text(reports.AccountsWithEscrow("SO", mFile, data.connection)));
     }
 
     [Fact]
@@ -160,6 +162,13 @@ public class ReportTests
         Assert.Contains("Outstanding invoices to date for date range charged |   | $155.00", mText);
         Assert.Contains("Collections rate to date for date range of invoices charged |   | " + Pct(20.0 / 175), mText);
         Assert.Equal("", reports.WorkloadSnapshot("", Today, "<ALL>", data, data.connection, mFile));
+        data.UpdateRecord("INSERT INTO LU2_LICENSE_FEE (Agency, LicenseType) VALUES ('<Default>', 'Residential')");
+        data.UpdateRecord("INSERT INTO LU2_LICENSE_FEE (Agency, LicenseType) VALUES ('<Default>', 'Business')");
+        data.UpdateRecord("INSERT INTO LU2_LICENSE_FEE (Agency, LicenseType) VALUES ('SO', 'Business')");
+        data.addPaymentRecord("SO", "AR2", "AR", "0", 15, Ago(1), "102", "Escrow Credit", "Check", "", "Mail", data.connection, "clerk");
+        mText = Text(reports.WorkloadSnapshot(Ago(30), Today, "<ALL>", data, data.connection, mFile));
+        Assert.Contains("Business | 1 | 0 | 1\r\n           Residential | 1 | 0 | 1\r\n           Total | 2 | 0 | 2", mText);
+        Assert.Contains("Escrow Credit (1) | $15.00", mText);
     }
 
     [Fact]

@@ -127,7 +127,7 @@ public partial class myReports
 
       if (mAcct.Equals(""))
       {
-        sqlLocTypes = "SELECT LicenseType FROM LU2_LICENSE_FEE WHERE " + mAcct + sqlIALX + " (1 = 1) ORDER By LicenseType";
+        sqlLocTypes = "SELECT DISTINCT LicenseType FROM LU2_LICENSE_FEE WHERE " + mAcct + sqlIALX + " (1 = 1) ORDER By LicenseType";
       }
       else
       {
@@ -1111,7 +1111,7 @@ public partial class myReports
         }
         rsx.Close();
 
-        var sqlIAXH = "SELECT ActionType, SUM(Amount) As tPaid, COUNT(*) As tCnt FROM ALARM_PAYMENTS WHERE Agency = '" + mAgencySql + "' AND ActionType IN ('Payment', 'Escrow Credit') AND InvoiceNo = 0 AND created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) + " GROUP By ActionType ORDER By ActionType";
+        var sqlIAXH = "SELECT ActionType, SUM(Amount) As tPaid, COUNT(*) As tCnt FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " ActionType IN ('Payment', 'Escrow Credit') AND InvoiceNo = 0 AND created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) + " GROUP By ActionType ORDER By ActionType";
         rsx = data.myDataReader(sqlIAXH);
 
         if (rsx.HasRows)

@@ -824,7 +824,6 @@ public partial class myReports
                     }
 
                 }
-            }
 
             mt2.Cells[mDataValueRows, 0].Text = "Totals";
             mt2.Cells[mDataValueRows, 1].Text = d1.ToString();
@@ -834,6 +833,7 @@ public partial class myReports
             mt2.Rows[mDataValueRows].Style.Font = tableHeadFont;
 
             mDataValueRows = mDataValueRows + 1;
+            }
 
             mt2.Cells[mDataValueRows, 0].Text = " ";
 
