@@ -92,11 +92,14 @@ public class PaymentTests : IClassFixture<GatewayFixture>
     }
 
     [Fact]
-    public void PayPointApprovesAGoodCard()
+    public void PayPointApprovesAGoodCardThreeTimesInARow()
     {
         myPayPoint mGate = f.PayPoint1;
-        Assert.True(mGate.SendRequest(GoodCard, "12", NextYear, "25.00", "Brown", "Cy", "100 N Main St", "Austin", "TX", "78701", "123", "AR1", "12", "25.00"), mGate.Error);
-        Assert.Matches("^[0-9]+$", mGate.TransactionCode);
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.True(mGate.SendRequest(GoodCard, "12", NextYear, "25.00", "Brown", "Cy", "100 N Main St", "Austin", "TX", "78701", "123", "AR1", "12", "25.00"), mGate.Error);
+            Assert.Matches("^[0-9]+$", mGate.TransactionCode);
+        }
         Assert.Equal("0", f.Data.getOneField("SELECT COUNT(*) FROM ALARM_ACTIONS WHERE AlarmNo = 'AR1'", true));
     }
 

@@ -18,7 +18,7 @@ using System.Xml;
 
 public static class PaymentGateway
 {
-    private static int mLastTransaction = (int)(DateTime.Now.Ticks % 100000) * 10;
+    private static int mLastTransaction = 100000 + (int)(DateTime.Now.Ticks % 100000) * 10;
 
     public static void Main(string[] args)
     {

@@ -119,6 +119,7 @@ using System.Data.OleDb;
 				Stream responseStream = myResponse.GetResponseStream();
 				StreamReader responseReader = new StreamReader(responseStream);
 				string response = responseReader.ReadToEnd();
+				responseReader.Close();
 
 				if(response.Equals(""))
 				{
