@@ -169,6 +169,7 @@ public class ReportTests
         mText = Text(reports.WorkloadSnapshot(Ago(30), Today, "<ALL>", data, data.connection, mFile));
         Assert.Contains("Business | 1 | 0 | 1\r\n           Residential | 1 | 0 | 1\r\n           Total | 2 | 0 | 2", mText);
         Assert.Contains("Escrow Credit (1) | $15.00", mText);
+        Assert.Contains("Other Collections: (" + Pct(15.0 / 35) + ") (" + Pct(0) + ") (" + Pct(15.0 / 35) + ") | $15.00 | $0.00 | $15.00", mText);
     }
 
     [Fact]

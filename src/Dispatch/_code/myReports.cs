@@ -1117,6 +1117,7 @@ public partial class myReports
         if (rsx.HasRows)
         {
           dispSubtotal = true;
+          i3 += 1;
           t9.Cells[i3, 0].Text = "   Other Payment, Escrow Credits not related to specific Invoices";
           t9.Cells[i3, 0].SpanCols = 3;
           t9.Cells[i3, 0].Style.Font = fontBodyBold;
