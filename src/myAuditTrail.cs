@@ -19,8 +19,9 @@ public class myAuditTrail
 		data = d;
 	}
 
-	public void compareData( int iInvoiceNo, string Agency, string AlarmNo, string LicType, string mType, string Signon, object [] oOld1, System.Data.OleDb.OleDbDataReader dNew)
+	public bool compareData( int iInvoiceNo, string Agency, string AlarmNo, string LicType, string mType, string Signon, object [] oOld1, System.Data.OleDb.OleDbDataReader dNew)
 	{
+		bool bRet = true;
 		try
 		{
 			oOld = oOld1;
@@ -63,11 +64,13 @@ public class myAuditTrail
 			string sLog = Log.ToString();
 			if ( ! sLog.Equals(string.Empty) )
 			{
-				data.addTrailAuditRecord(iInvoiceNo, Agency, AlarmNo, LicType, mType, Signon, sLog);
+				bRet = data.addTrailAuditRecord(iInvoiceNo, Agency, AlarmNo, LicType, mType, Signon, sLog);
 			}
 		}
 		catch
 		{
+			bRet = false;
 		}
+		return bRet;
 	}
 }

@@ -21,20 +21,31 @@ public class DataLayerTests
         data.updateAdminNotes("AR", "AR100", "clerk", "admin note");
         aRow = data.getXXFields("SELECT LastName, LastNameSoundex, LastNameMetaPhone, FullStreet, CurrentStatus, Comments, Notes, updatedBy FROM ALARM_LICENSES WHERE AlarmNo = 'AR100'", 8);
         Assert.Equal(new[] { "Smith", "S530", "SM0", "Oak Ave W", "Suspended", "new comment", "admin note", "clerk" }, aRow);
+
+        // empty dates are stored as no date
+        Assert.True(TestDb.AddPermit(data, "AR101", "Ng", "Al", "Pending", "", "", "<Default>", "", ""));
+        data.updateLicenseRecordFull("<Default>", "AR100", "Smith", "Anna", "", "200", "", "Oak", "Ave", "W",
+            "", "Austin", "TX", "78701", "", "", "Active", "Business", "", "", "", "", "a@b.c", "", "", "", "",
+            "new comment", "", "", "", "", "", "", "", "", "", 0, 0, 0, 0, 0, 0, "", "", "", "", "", "", "", "", "", "", 0, "clerk");
+        Assert.Equal(new[] { "Active", "" }, data.getXXFields("SELECT CurrentStatus, DateStatus FROM ALARM_LICENSES WHERE AlarmNo = 'AR100'", 2));
     }
 
     [Fact]
     public void ContactsAreAddedAndUpdated()
     {
         TestDb.AddPermit(data, "AR200", "Jones", "Bob", "Active", "Residential", "");
-        data.addRelatedNameRecord("<Default>", "AR200", "Responsible Party", "AR", "Knight", "Carl", "", "5", "", "Elm", "St", "",
-            "", "Austin", "TX", "78701", "(512) 555-0111", "", "", "", 0, "", "", "", "", "", "", "", "", "", "", "", 0, "", "", "", "ID One", "ID Two");
+        Assert.True(data.addRelatedNameRecord("<Default>", "AR200", "Responsible Party", "AR", "Knight", "Carl", "", "5", "", "Elm", "St", "",
+            "", "Austin", "TX", "78701", "(512) 555-0111", "", "", "", 0, "", "", "", "", "", "", "", "", "", "", "", 0, "", "", "", "ID One", "ID Two"));
+        Assert.False(data.addRelatedNameRecord("<Default>", "AR200", "Contact", "AR", "Knight", "Dee", "", "5", "", "Elm", "St", "",
+            "", "Austin", "TX", "78701", "", "", "", "", 0, "", "", "", "", "2/30/1990", "", "", "", "", "", "", 0, "", "", "", "", ""));
         string mPersonID = data.getOneField("SELECT Person_ID FROM ALARM_RELATED_NAMES WHERE AlarmNo = 'AR200'", true);
         string[] aRow = data.getXXFields("SELECT LastNameMetaPhone, includeBusinessName, FullStreet, ID2Caption FROM ALARM_RELATED_NAMES WHERE Person_ID = " + mPersonID, 4);
         Assert.Equal(new[] { "NT", "1", "Elm St", "ID Two" }, aRow);
 
-        data.updateRelatedNameRecord(mPersonID, "<Default>", "AR200", "Contact", "AR", "Wright", "Carl", "", "5", "", "Elm", "St", "",
-            "", "Austin", "TX", "78701", "", "", "", "", 0, "", "", "", "", "", "", "", "", "", "", "", 0, "", "", "", "", "");
+        Assert.False(data.updateRelatedNameRecord(mPersonID, "<Default>", "AR200", "Contact", "AR", "Wright", "Carl", "", "5", "", "Elm", "St", "",
+            "", "Austin", "TX", "78701", "", "", "", "", 0, "", "", "", "", "2/30/1990", "", "", "", "", "", "", 0, "", "", "", "", ""));
+        Assert.True(data.updateRelatedNameRecord(mPersonID, "<Default>", "AR200", "Contact", "AR", "Wright", "Carl", "", "5", "", "Elm", "St", "",
+            "", "Austin", "TX", "78701", "", "", "", "", 0, "", "", "", "", "", "", "", "", "", "", "", 0, "", "", "", "", ""));
         Assert.Equal("Contact|RT", data.getOneField("SELECT PersonType + '|' + LastNameMetaPhone FROM ALARM_RELATED_NAMES WHERE Person_ID = " + mPersonID, false));
 
         data.updateRelatedName(mPersonID, "Phillips", "Carl", "", "7", "", "Pine", "Rd", "", "", "Austin", "TX", "78701", "", "", "", "", "c@d.e");
@@ -146,11 +157,22 @@ public class DataLayerTests
     [Fact]
     public void NextAccountNumberHasPrefixAndAdvances()
     {
+        Assert.Equal("-1", data.getNextARACNum(myDataAccess.NumChoices.ARNum, "PD"));
         data.UpdateRecord("INSERT INTO LU2_DEFAULT (Agency, ARPrefix, NextARNumber, ACPrefix, NextACNumber, TempARPrefix, TempARNumber) VALUES ('<Default>', 'AR', 41, 'AC', 7, 'T', 1)");
         Assert.Equal("AR41", data.getNextARACNum(myDataAccess.NumChoices.ARNum, "PD"));
         Assert.Equal("AR42", data.getNextARACNum(myDataAccess.NumChoices.ARNum, "PD"));
         Assert.Equal("AC7", data.getNextARACNum(myDataAccess.NumChoices.ACNum, "PD"));
         Assert.Equal("8", data.getOneField("SELECT NextACNumber FROM LU2_DEFAULT", true));
+    }
+
+    [Fact]
+    public void ConcurrentRequestsGetDistinctAccountNumbers()
+    {
+        data.UpdateRecord("INSERT INTO LU2_DEFAULT (Agency, ARPrefix, NextARNumber) VALUES ('<Default>', 'AR', 1)");
+        System.Collections.Concurrent.ConcurrentBag<string> aNumbers = new System.Collections.Concurrent.ConcurrentBag<string>();
+        System.Threading.Tasks.Parallel.For(0, 40, i => aNumbers.Add(new myDataAccess(data.connection).getNextARACNum(myDataAccess.NumChoices.ARNum, "")));
+        Assert.Equal(40, new System.Collections.Generic.HashSet<string>(aNumbers).Count);
+        Assert.Equal("41", data.getOneField("SELECT NextARNumber FROM LU2_DEFAULT", true));
     }
 
     [Fact]
@@ -162,6 +184,7 @@ public class DataLayerTests
         Assert.StartsWith("234", mPassword);
         Assert.Equal(mPassword, data.getPassword("AR600", "AR", "999"));
         Assert.Equal(mPassword, data.getOneField("SELECT [Password] FROM ALARM_LICENSES WHERE AlarmNo = 'AR600'", false));
+        Assert.Equal("", data.getPassword("AR601", "AR", "1234"));
     }
 
     [Fact]
@@ -248,7 +271,8 @@ public class DataLayerTests
         data.UpdateRecord("INSERT INTO ALARM_COMPANIES (AlarmNo, CompanyName, Phone1, Comments, updated) VALUES ('AC5', 'Delta Co', '555', '" + mNewRtf + "', '12/10/2026')");
         object[] oOld = new object[] { new object[] { "AC5", "Delta", "555", mOldRtf, new DateTime(2026, 11, 2) } };
         var dNew = data.myDataReader("SELECT AlarmNo, CompanyName, Phone1, Comments, updated FROM ALARM_COMPANIES WHERE AlarmNo = 'AC5'");
-        new myAuditTrail(data).compareData(0, "<Default>", "AC5", "AC", "Company", "clerk", oOld, dNew);
+        Assert.True(new myAuditTrail(data).compareData(0, "<Default>", "AC5", "AC", "Company", "clerk", oOld, dNew));
+        Assert.False(new myAuditTrail(data).compareData(0, "<Default>", "AC5", "AC", "Company", "clerk", new object[0], data.myDataReader("SELECT AlarmNo FROM ALARM_COMPANIES")));
         string[] aRow = data.getXXFields("SELECT COUNT(*), MAX(RecordType), MAX(CreatedBy), MAX(Notes) FROM ALARM_TRAIL_AUDIT", 4);
         Assert.Equal(new[] { "1", "Company", "clerk" }, new[] { aRow[0], aRow[1], aRow[2] });
         Assert.Equal("CompanyName: Delta -> Delta Co\r\nComments: Old remark -> New remark\r\nupdated: 11/2/2026 -> 12/10/2026\r\n", aRow[3]);

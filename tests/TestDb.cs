@@ -25,11 +25,11 @@ public static class TestDb
         return new myDataAccess("Provider=SQLOLEDB;Data Source=" + NewFile("AlarmPermits.sql"));
     }
 
-    public static bool AddPermit(myDataAccess d, string mAlarmNo, string mLast, string mFirst, string mStatus, string mLocation, string mMonitoredBy, string mAgency = "<Default>")
+    public static bool AddPermit(myDataAccess d, string mAlarmNo, string mLast, string mFirst, string mStatus, string mLocation, string mMonitoredBy, string mAgency = "<Default>", string mIssued = "1/5/2026", string mExpires = "1/5/2027")
     {
         return d.addLicenseRecordFull(mAgency, mAlarmNo, mLast, mFirst, "", "100", "N", "Main", "St", "",
             "", "Austin", "TX", "78701", "(512) 555-0100", "", mStatus, mLocation,
-            mMonitoredBy, "", "", "", "", "1/5/2026", "1/5/2027", "", "", "", "", "", "", "", "", "", "", "", "",
+            mMonitoredBy, "", "", "", "", mIssued, mExpires, "", "", "", "", "", "", "", "", "", "", "", "",
             0, 0, 0, 0, 0, 0, "", "", "", "", "", "", "", "", "", "Burglar", 0);
     }
 

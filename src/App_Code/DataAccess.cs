@@ -1046,7 +1046,7 @@ public class myDataAccess
             cmd.Parameters.Add("updatedBy", System.Data.OleDb.OleDbType.VarChar).Value = "Web-Update";
             if (mDtExpires.Equals(""))
             {
-                cmd.Parameters.Add("DateExpires", System.Data.OleDb.OleDbType.Date).Value = (null);
+                cmd.Parameters.Add("DateExpires", System.Data.OleDb.OleDbType.Date).Value = System.DBNull.Value;
             }
             else
             {
@@ -1054,7 +1054,7 @@ public class myDataAccess
             }
             if (mDtIssued.Equals(""))
             {
-                cmd.Parameters.Add("DateIssued", System.Data.OleDb.OleDbType.Date).Value = (null);
+                cmd.Parameters.Add("DateIssued", System.Data.OleDb.OleDbType.Date).Value = System.DBNull.Value;
             }
             else
             {
@@ -1062,7 +1062,7 @@ public class myDataAccess
             }
             if (mDtStatus.Equals(""))
             {
-                cmd.Parameters.Add("DateStatus", System.Data.OleDb.OleDbType.Date).Value = (null);
+                cmd.Parameters.Add("DateStatus", System.Data.OleDb.OleDbType.Date).Value = System.DBNull.Value;
             }
             else
             {
@@ -1130,13 +1130,14 @@ public class myDataAccess
         return bRet;
     }
 
-    public void addRelatedNameRecord(string mAgency, string mAlarmNo, string mPersonType,  string mLicType, 
+    public bool addRelatedNameRecord(string mAgency, string mAlarmNo, string mPersonType,  string mLicType, 
       string mLastName, string mFirstName, string mMI, string mStrNum, string mPrefix, string mStreet, string mSuffix, 
       string mDirection, string mSuite, string mCity, string mState, string mZip, string mPhone1, string mPhone2, 
       string mPhone3, string mPhone4, int iIncludeBusinessName,
       string mPhoneCaptions, string mEmail, string mRace, string mSex, string mDOB, string mHgt, string mWgt, string mHairs, string mEyes, string mDriversLicense, string mDLState,
       int iFailedBackground, string mAddressLine2, string mID1, string mID2, string mID1Caption, string mID2Caption)
     {
+        bool bRet = false;
         try
         {
             myDoubleMetaphone dm = new myDoubleMetaphone();
@@ -1258,10 +1259,13 @@ public class myDataAccess
 
             conn.Close();
             conn = null;
+            bRet = true;
         }
         catch (Exception ex)
         {
+            bRet = false;
         }
+        return bRet;
     }
     #endregion
 
@@ -1336,13 +1340,14 @@ public class myDataAccess
         }
     }
 
-    public void updateRelatedNameRecord(string mRecNo, string mAgency, string mAlarmNo, string mPersonType, string mLicType,
+    public bool updateRelatedNameRecord(string mRecNo, string mAgency, string mAlarmNo, string mPersonType, string mLicType,
       string mLastName, string mFirstName, string mMI, string mStrNum, string mPrefix, string mStreet, string mSuffix,
       string mDirection, string mSuite, string mCity, string mState, string mZip, string mPhone1, string mPhone2,
       string mPhone3, string mPhone4, int iIncludeBusinessName,
       string mPhoneCaptions, string mEmail, string mRace, string mSex, string mDOB, string mHgt, string mWgt, string mHairs, string mEyes, string mDriversLicense, string mDLState,
       int iFailedBackground, string mAddressLine2, string mID1, string mID2, string mID1Caption, string mID2Caption)
     {
+        bool bRet = false;
         try
         {
             myDoubleMetaphone dm = new myDoubleMetaphone();
@@ -1458,10 +1463,13 @@ public class myDataAccess
 
             conn.Close();
             conn = null;
+            bRet = true;
         }
         catch (Exception ex)
         {
+            bRet = false;
         }
+        return bRet;
     }
 
 
@@ -1519,7 +1527,7 @@ public class myDataAccess
             cmd.Parameters.Add("Phone2", System.Data.OleDb.OleDbType.VarChar).Value = mPhone2;
             cmd.Parameters.Add("PhoneCaptions", System.Data.OleDb.OleDbType.VarChar).Value = mPhoneCaptions;
             cmd.Parameters.Add("CurrentStatus", System.Data.OleDb.OleDbType.VarChar).Value = mStatus;
-            if (mDtStatus.Equals("")) { cmd.Parameters.Add("DateStatus", System.Data.OleDb.OleDbType.Date).Value = (null); }
+            if (mDtStatus.Equals("")) { cmd.Parameters.Add("DateStatus", System.Data.OleDb.OleDbType.Date).Value = System.DBNull.Value; }
             else { cmd.Parameters.Add("DateStatus", System.Data.OleDb.OleDbType.Date).Value = Convert.ToDateTime(mDtStatus); }
             cmd.Parameters.Add("MonitoredBy", System.Data.OleDb.OleDbType.VarChar).Value = mMontoredBy;
             cmd.Parameters.Add("SoldBy", System.Data.OleDb.OleDbType.VarChar).Value = mSoldBy;
@@ -1651,10 +1659,15 @@ public class myDataAccess
     #endregion
 
     #region Get Numbers
+    // one request at a time reads and advances the next number
+    private static object _numLock = new object();
+
     public string getNextARACNum(NumChoices t, string Agency)
     {
         try
         {
+            lock (_numLock)
+            {
             Agency = "<Default>";
             System.Data.OleDb.OleDbDataReader values = null;
             int Num = 0;
@@ -1694,10 +1707,11 @@ public class myDataAccess
             values = null;
 
             Num = Num+1;
-            UpdateRecord("UPDATE LU2_DEFAULT Set " + mColName + " = " + Num.ToString() + " WHERE Agency = '" + Agency + "'");
+            if (UpdateRecord("UPDATE LU2_DEFAULT Set " + mColName + " = " + Num.ToString() + " WHERE Agency = '" + Agency + "'") == 0) { return "-1"; }
 
             string retValue = sPrefix;
             return retValue;
+            }
         }
         catch (System.Exception ex) { return "-1"; }
     }
@@ -2186,11 +2200,11 @@ public class myDataAccess
                 if (sRandomPassword.Length > 8) { sRandomPassword = sRandomPassword.Substring(0, 8); }
                 if (mLicType.Equals("AR"))
                 {
-                    UpdateRecord("UPDATE ALARM_LICENSES Set [Password] = '" + sqlText(sRandomPassword) + "' WHERE AlarmNo = '" + sqlText(mAlarmNo) + "'");
+                    if (UpdateRecord("UPDATE ALARM_LICENSES Set [Password] = '" + sqlText(sRandomPassword) + "' WHERE AlarmNo = '" + sqlText(mAlarmNo) + "'") == 0) { sRandomPassword = ""; }
                 }
                 else
                 {
-                    UpdateRecord("UPDATE ALARM_COMPANIES Set [Password] = '" + sqlText(sRandomPassword) + "' WHERE AlarmNo = '" + sqlText(mAlarmNo) + "'");
+                    if (UpdateRecord("UPDATE ALARM_COMPANIES Set [Password] = '" + sqlText(sRandomPassword) + "' WHERE AlarmNo = '" + sqlText(mAlarmNo) + "'") == 0) { sRandomPassword = ""; }
                 }
 
                 ret = sRandomPassword;
@@ -2280,8 +2294,9 @@ public class myDataAccess
         return ret;
     }
 
-    public void addTrailAuditRecord(int iInvoiceNo, string Agency, string AlarmNo, string LicType, string mType, string Signon, string Notes)
+    public bool addTrailAuditRecord(int iInvoiceNo, string Agency, string AlarmNo, string LicType, string mType, string Signon, string Notes)
     {
+        bool bRet = false;
         try
         {
             System.Data.DataTable myDataTablet = myDataTable("SELECT * FROM ALARM_TRAIL_AUDIT WHERE AutoCount1 = -1");
@@ -2322,9 +2337,12 @@ public class myDataAccess
 
             conn.Close();
             conn = null;
+            bRet = true;
         }
         catch (Exception ex)
         {
+            bRet = false;
         }
+        return bRet;
     }
 }

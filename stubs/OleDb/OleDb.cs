@@ -4,7 +4,8 @@
 // itself, where its types take precedence over System.Data's (warning CS0436 is silenced).
 // What the callers rely on, as the real provider gives it:
 //  - "Provider=...;Data Source=<file>;..." opens that file, whatever the provider;
-//  - '?' parameters bind in the order they were added, converted by their OleDbType
+//  - '?' parameters bind in the order they were added, converted by their OleDbType;
+//    DBNull.Value stores NULL, while a parameter whose Value is null is not bound and the command fails
 //    (a Date takes a DateTime or a date string in the current culture; numbers given as strings become numbers);
 //  - dates are stored as yyyy-MM-dd (with the time only when there is one) and read back as DateTime;
 //    date literals in the SQL text, 'M/d/yyyy' or Access's #M/d/yyyy#, become that form, so they compare as dates;
@@ -78,7 +79,8 @@ namespace System.Data.OleDb
         // the value as the database stores it
         internal object Stored()
         {
-            if (Value == null || Value is DBNull) { return DBNull.Value; }
+            if (Value == null) { throw new InvalidOperationException("Parameter " + ParameterName + " has no default value."); }
+            if (Value is DBNull) { return DBNull.Value; }
             string s = Value as string;
             switch (OleDbType)
             {
