@@ -264,7 +264,7 @@ public partial class myReports
         }
         catch (Exception)
         {
-            return "";
+            throw;
         }
     }
 }

@@ -7,6 +7,8 @@ public class ReportTests
     private readonly myDataAccess data = TestDb.Create();
     private readonly myReports reports = new myReports();
     private readonly string mFile = Path.Combine(Path.GetTempPath(), "rpt-" + Guid.NewGuid().ToString("N") + ".pdf");
+    // a report that cannot be written fails, unlike one that finds nothing
+    private readonly string mMissing = Path.Combine(Path.GetTempPath(), "no-folder-" + Guid.NewGuid().ToString("N"), "rpt.pdf");
     private static readonly string Today = DateTime.Today.ToShortDateString();
     private string mInvoiceA, mInvoiceB, mInvoiceC;
 
@@ -60,6 +62,7 @@ public class ReportTests
         Assert.Contains("AR1 | Brown, Cy | Active | 1st False Alarm | $50.00 | $30.00", mText);
         Assert.Contains("AR2 | Gray, Di | Active | 1st False Alarm | $50.00 | $50.00", mText);
         Assert.Equal("", reports.receivingLetters("<ALL>", "Revoked_Flag_Set", "ALL", Ago(30), Today, mFile, data.connection));
+        Assert.ThrowsAny<Exception>(() => reports.receivingLetters("<ALL>", "1st False Alarm", "ALL", Ago(30), Today, mMissing, data.connection));
     }
 
     [Fact]
@@ -71,6 +74,7 @@ public class ReportTests
         Assert.Contains("AR1 / Active | Brown, Cy / 100 N Main St / Austin, TX 78701", mText);
         Assert.Contains("Outstanding (Given Date Range) | $105.00 / Outstanding (Grand Total) | $105.00 / False Alarms (Given Date Range) | 2", mText);
         Assert.DoesNotContain("AR2", mText);
+        Assert.ThrowsAny<Exception>(() => reports.delinquentAccounts("<ALL>", Ago(30), Today, mMissing, data.connection));
     }
 
     [Fact]
@@ -85,6 +89,13 @@ public class ReportTests
         Assert.Contains("Total Accounts in the system thru " + Today + ": |  |  |  | 2", mText);
         Assert.Contains("PANIC / FALSE | 1 | $75.00 | $75.00 | " + Pct(0), mText);
         Assert.Contains("Residential | 2 | $125.00 | $105.00 | " + Pct(20.0 / 125), mText);
+
+        // an access limit holds for the percent of all alarms and for each category
+        mText = Text(reports.alarmStats("<ALL>", Ago(30), Today, mFile, data.connection, "ALARM_LICENSES.AlarmNo = 'AR1'"));
+        Assert.Contains("1 | 1 | " + Pct(0.5) + " | $50.00 | $30.00", mText);
+        Assert.Contains("BURG | 1 | $50.00 | $30.00", mText);
+        Assert.DoesNotContain("Business", mText);
+        Assert.ThrowsAny<Exception>(() => reports.alarmStats("<Default>", Ago(30), Today, mMissing, data.connection, ""));
     }
 
     [Fact]
@@ -96,7 +107,7 @@ public class ReportTests
         Assert.DoesNotContain("Gray", mText);
         string mCsv = File.ReadAllText(mFile.Replace(".pdf", ".CSV"));
         Assert.Equal("Account,LastName,FirstName,Address,City,State,Zip,Phone1,Status,Alarms,Outstanding\r\n" +
-            "AR1,Brown Cy,Cy,100 N Main St,Austin,TX,78701,(512) 555-0100,Active,2,$105.00\r\n", mCsv);
+            "AR1,Brown,Cy,100 N Main St,Austin,TX,78701,(512) 555-0100,Active,2,$105.00\r\n", mCsv);
         Assert.Equal("", reports.accountsList("Zz", "name", data.connection, mFile, ""));
     }
 
@@ -111,6 +122,7 @@ public class ReportTests
         Assert.Contains("C-1 | " + Ago(3) + "@10:15 | BURG | Counted | 1 | 1 / C-2 | " + Ago(2) + " | PANIC | Counted | 2 | 2", mText);
         Assert.Contains("Totals | 1 | 2 | $125.00 | $105.00", mText);
         Assert.DoesNotContain("Gray", mText);
+        Assert.ThrowsAny<Exception>(() => reports.topOffenders("<Default>", Ago(30), Today, mMissing, data.connection, "1", ">=", "", "ALL", true));
     }
 
     [Fact]
@@ -121,6 +133,7 @@ public class ReportTests
         Assert.Contains("AR1 | Brown, Cy | 2 | $125.00 | $105.00", mText);
         Assert.DoesNotContain("AR2", mText);
         Assert.Equal("", reports.topOffendersOld("SO", Ago(30), Today, mFile, data.connection, "1", ">", "", "ALL"));
+        Assert.ThrowsAny<Exception>(() => reports.topOffendersOld("<ALL>", Ago(30), Today, mMissing, data.connection, "1", ">", "", "ALL"));
     }
 
     [Fact]
@@ -135,20 +148,23 @@ public class ReportTests
         Assert.Contains("Account / Number | Account Name | 0/29 | 30/59 | 60+ | Total", mText);
         Assert.Contains("AR1 | Brown, Cy | $30.00 | $75.00 | $0.00 | $105.00\r\nAR2 | Gray, Di | $0.00 | $0.00 | $50.00 | $50.00", mText);
         Assert.Contains("Totals |  | $30.00 | $75.00 | $50.00 | $155.00", mText);
+        Assert.ThrowsAny<Exception>(() => reports.AgingReport("<ALL>", "", "", mMissing, data.connection));
     }
 
     [Fact]
     public void AccountsWithEscrowTotalsPermitsAndCompanies()
     {
         Billed();
-        data.UpdateRecord("UPDATE ALARM_LICENSES Set Escrow = 40 WHERE AlarmNo = 'AR1'");
         data.UpdateRecord("UPDATE ALARM_COMPANIES Set Escrow = 12.5 WHERE AlarmNo = 'AC1'");
+        Assert.Contains("AC1 | Acme Alarms | $12.50 | $0.00\r\nTotals | 1 | $12.50 | $0.00", Text(reports.AccountsWithEscrow("<ALL>", mFile, data.connection)));
+        data.UpdateRecord("UPDATE ALARM_LICENSES Set Escrow = 40 WHERE AlarmNo = 'AR1'");
         string mText = Text(reports.AccountsWithEscrow("<ALL>", mFile, data.connection));
         Assert.Contains("AR1 | Brown, Cy | $40.00 | $105.00\r\nTotals | 1 | $40.00 | $105.00", mText);
         Assert.Contains("AC1 | Acme Alarms | $12.50 | $0.00", mText);
         Assert.Contains("Grand Totals | 2 | $52.50 | $105.00", mText);
         data.UpdateRecord("UPDATE ALARM_LICENSES Set Escrow = 5 WHERE AlarmNo = 'AR2'");
         Assert.Contains("AR2 | Gray, Di | $5.00 | $50.00\r\nTotals | 1 | $5.00 | $50.00\r\n\r\nGrand Totals", Text(reports.AccountsWithEscrow("SO", mFile, data.connection)));
+        Assert.ThrowsAny<Exception>(() => reports.AccountsWithEscrow("<ALL>", mMissing, data.connection));
     }
 
     [Fact]
@@ -170,6 +186,7 @@ public class ReportTests
         Assert.Contains("Business | 1 | 0 | 1\r\n           Residential | 1 | 0 | 1\r\n           Total | 2 | 0 | 2", mText);
         Assert.Contains("Escrow Credit (1) | $15.00", mText);
         Assert.Contains("Other Collections: (" + Pct(15.0 / 35) + ") (" + Pct(0) + ") (" + Pct(15.0 / 35) + ") | $15.00 | $0.00 | $15.00", mText);
+        Assert.ThrowsAny<Exception>(() => reports.WorkloadSnapshot(Ago(30), Today, "<ALL>", data, data.connection, mMissing));
     }
 
     [Fact]
@@ -183,6 +200,7 @@ public class ReportTests
         Assert.Contains("Totals (Payments/Escrow Credits ONLY} |  |  |  | 2 | $50.00 |", mText);
         Assert.Contains("Card |  |  |  |  | $30.00\r\nCheck |  |  |  |  | $20.00\r\nTotals |  |  |  |  | $50.00", mText);
         Assert.DoesNotContain("103", mText);
+        Assert.ThrowsAny<Exception>(() => reports.paymentTally("<ALL>", Ago(30), Today, mMissing, data.connection));
     }
 
     [Fact]
@@ -198,6 +216,8 @@ public class ReportTests
         Assert.Contains("Totals |  | 2 | $125.00 | $20.00 | $105.00", mText);
         Assert.Contains("Residential | 1st False Alarm | 2 | $125.00 | $20.00 | $105.00", mText);
         Assert.Contains("Business | 1st False Alarm | 1 | $50.00 | $0.00 | $50.00", mText);
+        Assert.DoesNotContain("limited to events with a charge", mText);
+        Assert.Contains("Permitting-related actions limited to events with a charge > 0", Text(reports.alarmsByDispatch("<ALL>", Ago(30), Today, mFile, data.connection, "Y")));
     }
 
     [Fact]
@@ -217,6 +237,7 @@ public class ReportTests
         Assert.Contains("Comments: | Owner showed the repair bill", mText);
         Assert.Contains(mInvoiceB + " | C-2 | $75.00 | $25.00 | $0.00 | Y | repair shown", mText);
         Assert.Equal("", reports.doHearing("x", data, mFile));
+        Assert.ThrowsAny<Exception>(() => reports.doHearing(mHearingNo, data, mMissing));
     }
 
     [Fact]
@@ -230,6 +251,7 @@ public class ReportTests
         Assert.Contains("Name: | Brown", mText);
         Assert.Contains("AlarmNo: | AR1\r\nCaseNo: | c-1\r\nFull Address: | 100 N Main St", Text(reports.doCaseNo("c-1", data, mFile)));
         Assert.Equal("", reports.doCaseNo("C-9", data, mFile));
+        Assert.ThrowsAny<Exception>(() => reports.doCaseNo("C-1", data, mMissing));
     }
 
     [Fact]
@@ -244,6 +266,7 @@ public class ReportTests
         Assert.Contains("Responsible Party: | Knight, Carl | Ph1 (512) 555-0111", mText);
         Assert.Contains("Key Holder: | Wright, Eve | Ph1 (512) 555-0122", mText);
         Assert.Equal("", reports.doRegistration("AR", "", data, mFile));
+        Assert.ThrowsAny<Exception>(() => reports.doRegistration("AR", "AR1", data, mMissing));
     }
 
     [Fact]

@@ -186,7 +186,7 @@ public partial class myReports
         }
         catch (Exception ex)
         {
-
+            throw;
         }
         return "";
     }
@@ -389,7 +389,7 @@ public partial class myReports
             }
             catch (Exception ex)
             {
-                return "";
+                throw;
             }
         }
         else

@@ -226,7 +226,7 @@ public partial class myReports
         }
         catch (Exception)
         {
-            return "";
+            throw;
         }
 
         return mPDFFile;

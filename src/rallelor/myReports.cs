@@ -44,7 +44,7 @@ public partial class myReports {
             System.Windows.Forms.RadioButton chkStatusLetterDate = new System.Windows.Forms.RadioButton();
             chkIgnored.Checked = false;
             chkPermitting.Checked = true;
-            chkACLimited.Checked = false;
+            chkACLimited.Checked = !mACLimit.Equals("");
             chkStatusLetterDate.Checked = false;
 
             C1.C1Preview.C1HyperlinkTextAttrs mTextAttrsHlinkNS = new C1.C1Preview.C1HyperlinkTextAttrs(System.Drawing.Color.Empty,  // foreground

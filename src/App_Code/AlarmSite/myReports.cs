@@ -251,7 +251,7 @@ public partial class myReports
         }
         catch (Exception ex)
         {
-            return ("");
+            throw;
         }
     }
 }

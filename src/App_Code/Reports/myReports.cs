@@ -55,7 +55,7 @@ public partial class myReports
             if (dsLoadReader.HasRows)
             {
                 // get total number of cases
-                totalCaseCount = Convert.ToInt32(ds.getOneField("SELECT COUNT(*) As tCnt FROM ALARM_ACTIONS, ALARM_LICENSES WHERE " + s1a + s1b + " ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
+                totalCaseCount = Convert.ToInt32(ds.getOneField("SELECT COUNT(*) As tCnt FROM ALARM_ACTIONS, ALARM_LICENSES WHERE " + s1a + s1b + dln + " ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
                     "AND ALARM_ACTIONS.AlarmCount > 0 AND ALARM_ACTIONS.IgnoreAlarm = 0 AND "
                     + mAgency + " ALARM_ACTIONS.IncidentDate BETWEEN "
                     + ds.searchDate(dtFrom) + " AND " + ds.searchDate(dtThru), true));
@@ -65,7 +65,7 @@ public partial class myReports
                 dsLoadReader.Close();
                 return "";
             }
-            s7 = "SELECT ALARM_ACTIONS.* FROM ALARM_ACTIONS, ALARM_LICENSES WHERE " + s1a + s1b + " ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
+            s7 = "SELECT ALARM_ACTIONS.* FROM ALARM_ACTIONS, ALARM_LICENSES WHERE " + s1a + s1b + dln + " ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
                     "AND ALARM_ACTIONS.AlarmCount > 0 AND ALARM_ACTIONS.IgnoreAlarm = 0 AND "
                     + mAgency + " ALARM_ACTIONS.IncidentDate BETWEEN "
                     + ds.searchDate(dtFrom) + " AND " + ds.searchDate(dtThru);
@@ -351,7 +351,7 @@ public partial class myReports
 
             ctx = "SELECT ALARM_RESPONSES.IncidentType, COUNT(*) As tCnt, SUM(ALARM_ACTIONS.Charge) As tCharged, " +
                 "SUM(ALARM_ACTIONS.Charge - ((ALARM_ACTIONS.payment - ALARM_ACTIONS.refund) + ALARM_ACTIONS.adjudication)) as tOwed " +
-                "FROM ALARM_ACTIONS, ALARM_LICENSES, ALARM_RESPONSES WHERE " + s1a + s1b +
+                "FROM ALARM_ACTIONS, ALARM_LICENSES, ALARM_RESPONSES WHERE " + s1a + s1b + dln +
                 " ALARM_RESPONSES.CaseNo = ALARM_ACTIONS.CaseNo AND ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
                     "AND ALARM_ACTIONS.AlarmCount > 0 AND ALARM_ACTIONS.IgnoreAlarm = 0 AND "
                     + mAgency + " ALARM_ACTIONS.IncidentDate BETWEEN "
@@ -412,7 +412,7 @@ public partial class myReports
             dOwed = 0;
             ctx2 = "SELECT ALARM_RESPONSES.Clearance, COUNT(*) As tCnt, SUM(ALARM_ACTIONS.Charge) As tCharged, " +
                 "SUM(ALARM_ACTIONS.Charge - ((ALARM_ACTIONS.payment - ALARM_ACTIONS.refund) + ALARM_ACTIONS.adjudication)) as tOwed " +
-                "FROM ALARM_ACTIONS, ALARM_LICENSES, ALARM_RESPONSES WHERE " + s1a + s1b +
+                "FROM ALARM_ACTIONS, ALARM_LICENSES, ALARM_RESPONSES WHERE " + s1a + s1b + dln +
                 " ALARM_RESPONSES.CaseNo = ALARM_ACTIONS.CaseNo AND ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
                     "AND ALARM_ACTIONS.AlarmCount > 0 AND ALARM_ACTIONS.IgnoreAlarm = 0 AND "
                     + mAgency + " ALARM_ACTIONS.IncidentDate BETWEEN "
@@ -470,7 +470,7 @@ public partial class myReports
             dOwed = 0;
             ctx4 = "SELECT ALARM_RESPONSES.IncidentType + ' / ' + ALARM_RESPONSES.Clearance As tCode, COUNT(*) As tCnt, SUM(ALARM_ACTIONS.Charge) As tCharged, " +
                 "SUM(ALARM_ACTIONS.Charge - ((ALARM_ACTIONS.payment - ALARM_ACTIONS.refund) + ALARM_ACTIONS.adjudication)) as tOwed FROM " +
-                "ALARM_ACTIONS, ALARM_LICENSES, ALARM_RESPONSES WHERE " + s1a + s1b +
+                "ALARM_ACTIONS, ALARM_LICENSES, ALARM_RESPONSES WHERE " + s1a + s1b + dln +
                 " ALARM_RESPONSES.CaseNo = ALARM_ACTIONS.CaseNo AND ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
                     "AND ALARM_ACTIONS.AlarmCount > 0 AND ALARM_ACTIONS.IgnoreAlarm = 0 AND "
                     + mAgency + " ALARM_ACTIONS.IncidentDate BETWEEN "
@@ -529,7 +529,7 @@ public partial class myReports
             dOwed = 0;
             ctx1 = "SELECT ALARM_LICENSES.LocationType, COUNT(*) As tCnt, SUM(ALARM_ACTIONS.Charge) As tCharged, " +
                 "SUM(ALARM_ACTIONS.Charge - ((ALARM_ACTIONS.payment - ALARM_ACTIONS.refund) + ALARM_ACTIONS.adjudication)) as tOwed " +
-                "FROM ALARM_ACTIONS, ALARM_LICENSES WHERE " + s1a + s1b +
+                "FROM ALARM_ACTIONS, ALARM_LICENSES WHERE " + s1a + s1b + dln +
                 " ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
                     "AND ALARM_ACTIONS.AlarmCount > 0 AND ALARM_ACTIONS.IgnoreAlarm = 0 AND "
                     + mAgency + " ALARM_ACTIONS.IncidentDate BETWEEN "
@@ -591,7 +591,7 @@ public partial class myReports
         }
         catch (Exception)
         {
-            return "";
+            throw;
         }
     }
 }

@@ -1510,7 +1510,7 @@ public partial class myReports
 
     catch (Exception)
     {
-      return "";
+      throw;
     }
   }
 

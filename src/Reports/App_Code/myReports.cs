@@ -245,7 +245,7 @@ public partial class myReports
         }
         catch (Exception e)
         {
-            return "";
+            throw;
         }
     }
 }

@@ -416,7 +416,7 @@ public partial class myReports
         }
         catch (Exception)
         {
-
+            throw;
         }
 
         return "";
@@ -548,7 +548,7 @@ public partial class myReports
 
             OleDbDataReader rd1 = db.myDataReader(mSQL);
 
-            if (!rd1.HasRows)
+            if (!rd1.HasRows && System.Convert.ToInt32(db.getOneField(Account2, true)) == 0)
             {
                 rd1.Close();
                 return "";
@@ -859,7 +859,7 @@ public partial class myReports
         }
         catch (Exception)
         {
-
+            throw;
         }
 
         return "";

@@ -264,7 +264,7 @@ public partial class myReports
             double mBalance = Convert.ToDouble(dba.getOneField("SELECT SUM(Charge - ((payment - refund) + adjudication)) As tOwed " +
                 "FROM ALARM_ACTIONS WHERE Charge > 0 AND LicType = 'AR' AND AlarmNo = '" + mAlarmNo.Replace("'", "''") + "'", true));
 
-            mCSVout.Append(mAlarmNo + "," + mName.Replace(",", "") + "," + cFirstName.Replace(",", "") + "," + mAddress.Replace(",", "") + "," +
+            mCSVout.Append(mAlarmNo + "," + myReader1["LastName"].ToString().Replace(",", "") + "," + cFirstName.Replace(",", "") + "," + mAddress.Replace(",", "") + "," +
                 mCity.Replace(",", "") + "," + mState.Replace(",", "") + "," + mZip.Replace(",", "") + "," + mPhone1.Replace(",", "") + "," +
                 mStatus.Replace(",","") + "," + mRespCnt.ToString().Replace(",", "") + "," + mBalance.ToString("C").Replace(",", "") + "\r\n");
 

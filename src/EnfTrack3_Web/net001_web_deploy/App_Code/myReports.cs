@@ -359,6 +359,7 @@ public partial class myReports
         }
         catch (Exception)
         {
+            throw;
         }
         return "";
     }
@@ -483,6 +484,7 @@ public partial class myReports
                         tblLic.Cells[6, 1].Text = data.shortDate(rLic["DateExpires"].ToString());
                         Report.Body.Children.Add(tblLic);
                     }
+                    rLic.Close();
                 }
                 reader.Close();
                 Report.EndDoc();
@@ -490,9 +492,11 @@ public partial class myReports
                 Report.Export(mPDFFile);
                 return mPDFFile;
             }
+            reader.Close();
         }
         catch (Exception)
         {
+            throw;
         }
         return "";
     }
