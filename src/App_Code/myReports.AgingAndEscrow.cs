@@ -266,10 +266,10 @@ public partial class myReports
             Report.StartDoc();
             Report.Style.HyperlinkAttrs = hva;
             Report.Style.VisitedHyperlinkAttrs = Report.Style.HyperlinkAttrs;
-            Report.PageLayout.PageSettings.RightMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.TwipsPerInch);
-            Report.PageLayout.PageSettings.LeftMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.TwipsPerInch);
-            Report.PageLayout.PageSettings.TopMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.TwipsPerInch);
-            Report.PageLayout.PageSettings.BottomMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.TwipsPerInch);
+            Report.PageLayout.PageSettings.RightMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.Twip);
+            Report.PageLayout.PageSettings.LeftMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.Twip);
+            Report.PageLayout.PageSettings.TopMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.Twip);
+            Report.PageLayout.PageSettings.BottomMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.Twip);
 
             // configure the layout and hyperlink style
             Report.PageLayout.PageHeader = new C1.C1Preview.RenderText("Aging Report", C1.C1Preview.AlignHorzEnum.Center);
@@ -293,10 +293,10 @@ public partial class myReports
             // set the header font
             mt1.Cols[0].Style.Font = tableHeadFont;
 
-            mt1.Cols[0].Width = new C1.C1Preview.Unit(1500, UnitTypeEnum.TwipsPerInch);
-            mt1.Cols[1].Width = new C1.C1Preview.Unit(5000, UnitTypeEnum.TwipsPerInch);
-            mt1.Cols[2].Width = new C1.C1Preview.Unit(2000, UnitTypeEnum.TwipsPerInch);
-            mt1.Cols[3].Width = new C1.C1Preview.Unit(2000, UnitTypeEnum.TwipsPerInch);
+            mt1.Cols[0].Width = new C1.C1Preview.Unit(1500, UnitTypeEnum.Twip);
+            mt1.Cols[1].Width = new C1.C1Preview.Unit(5000, UnitTypeEnum.Twip);
+            mt1.Cols[2].Width = new C1.C1Preview.Unit(2000, UnitTypeEnum.Twip);
+            mt1.Cols[3].Width = new C1.C1Preview.Unit(2000, UnitTypeEnum.Twip);
 
             mt1.Cells[0, 0].Text = "Agency";
             mt1.Cells[0, 1].Text = db.getAgencyFullName(mAgency);
@@ -319,8 +319,8 @@ public partial class myReports
 
             // next table          
 
-            mt2.Cols[0].Width = new C1.C1Preview.Unit(1500, UnitTypeEnum.TwipsPerInch);
-            mt2.Cols[1].Width = new C1.C1Preview.Unit(2500, UnitTypeEnum.TwipsPerInch);
+            mt2.Cols[0].Width = new C1.C1Preview.Unit(1500, UnitTypeEnum.Twip);
+            mt2.Cols[1].Width = new C1.C1Preview.Unit(2500, UnitTypeEnum.Twip);
             mt2.Cols[0].Style.TextAlignHorz = AlignHorzEnum.Left;
             mt2.Cols[1].Style.TextAlignHorz = AlignHorzEnum.Left;
 
@@ -328,12 +328,12 @@ public partial class myReports
             for (jj = 0; jj < jx; jj++)
             {
 
-                mt2.Cols[jj + 2].Width = new C1.C1Preview.Unit(1500, UnitTypeEnum.TwipsPerInch);
+                mt2.Cols[jj + 2].Width = new C1.C1Preview.Unit(1500, UnitTypeEnum.Twip);
                 mt2.Cols[jj + 2].Style.TextAlignHorz = AlignHorzEnum.Right;
 
             }
 
-            mt2.Cols[jj + 2].Width = new C1.C1Preview.Unit(1500, UnitTypeEnum.TwipsPerInch);
+            mt2.Cols[jj + 2].Width = new C1.C1Preview.Unit(1500, UnitTypeEnum.Twip);
             mt2.Cols[jj + 2].Style.TextAlignHorz = AlignHorzEnum.Right;
 
             mt2.Rows.Insert(0, 1);
@@ -573,10 +573,10 @@ public partial class myReports
             Report.StartDoc();
             Report.Style.HyperlinkAttrs = hva;
             Report.Style.VisitedHyperlinkAttrs = Report.Style.HyperlinkAttrs;
-            Report.PageLayout.PageSettings.RightMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.TwipsPerInch);
-            Report.PageLayout.PageSettings.LeftMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.TwipsPerInch);
-            Report.PageLayout.PageSettings.TopMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.TwipsPerInch);
-            Report.PageLayout.PageSettings.BottomMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.TwipsPerInch);
+            Report.PageLayout.PageSettings.RightMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.Twip);
+            Report.PageLayout.PageSettings.LeftMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.Twip);
+            Report.PageLayout.PageSettings.TopMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.Twip);
+            Report.PageLayout.PageSettings.BottomMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.Twip);
 
             // configure the layout and hyperlink style
             Report.PageLayout.PageHeader = new C1.C1Preview.RenderText("List Accounts With Escrow", C1.C1Preview.AlignHorzEnum.Center);
@@ -602,10 +602,10 @@ public partial class myReports
 
 
 
-            mt1.Cols[0].Width = new C1.C1Preview.Unit(1500, UnitTypeEnum.TwipsPerInch);
-            mt1.Cols[1].Width = new C1.C1Preview.Unit(5000, UnitTypeEnum.TwipsPerInch);
-            mt1.Cols[2].Width = new C1.C1Preview.Unit(2000, UnitTypeEnum.TwipsPerInch);
-            mt1.Cols[3].Width = new C1.C1Preview.Unit(2000, UnitTypeEnum.TwipsPerInch);
+            mt1.Cols[0].Width = new C1.C1Preview.Unit(1500, UnitTypeEnum.Twip);
+            mt1.Cols[1].Width = new C1.C1Preview.Unit(5000, UnitTypeEnum.Twip);
+            mt1.Cols[2].Width = new C1.C1Preview.Unit(2000, UnitTypeEnum.Twip);
+            mt1.Cols[3].Width = new C1.C1Preview.Unit(2000, UnitTypeEnum.Twip);
 
             mt1.Cells[0, 0].Text = "Agency:";
             mt1.Cells[0, 1].Text = db.getAgencyFullName(mAgency1);
@@ -624,10 +624,10 @@ public partial class myReports
 
             // next table          
 
-            mt2.Cols[0].Width = new C1.C1Preview.Unit(1500, UnitTypeEnum.TwipsPerInch);
-            mt2.Cols[1].Width = new C1.C1Preview.Unit(6000, UnitTypeEnum.TwipsPerInch);
-            mt2.Cols[2].Width = new C1.C1Preview.Unit(1500, UnitTypeEnum.TwipsPerInch);
-            mt2.Cols[3].Width = new C1.C1Preview.Unit(1500, UnitTypeEnum.TwipsPerInch);
+            mt2.Cols[0].Width = new C1.C1Preview.Unit(1500, UnitTypeEnum.Twip);
+            mt2.Cols[1].Width = new C1.C1Preview.Unit(6000, UnitTypeEnum.Twip);
+            mt2.Cols[2].Width = new C1.C1Preview.Unit(1500, UnitTypeEnum.Twip);
+            mt2.Cols[3].Width = new C1.C1Preview.Unit(1500, UnitTypeEnum.Twip);
 
             mt2.Cols[0].Style.TextAlignHorz = AlignHorzEnum.Left;
             mt2.Cols[1].Style.TextAlignHorz = AlignHorzEnum.Left;

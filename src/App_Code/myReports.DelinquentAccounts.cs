@@ -48,10 +48,10 @@ public partial class myReports
 
             Report.Style.HyperlinkAttrs = hpStyle1;
             Report.Style.VisitedHyperlinkAttrs = Report.Style.HyperlinkAttrs;
-            Report.PageLayout.PageSettings.RightMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.Twips);
-            Report.PageLayout.PageSettings.LeftMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.Twips);
-            Report.PageLayout.PageSettings.TopMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.Twips);
-            Report.PageLayout.PageSettings.BottomMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.Twips);
+            Report.PageLayout.PageSettings.RightMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.Twip);
+            Report.PageLayout.PageSettings.LeftMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.Twip);
+            Report.PageLayout.PageSettings.TopMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.Twip);
+            Report.PageLayout.PageSettings.BottomMargin = new C1.C1Preview.Unit(720, UnitTypeEnum.Twip);
 
             Report.PageLayout.PageHeader = new RenderText("Delinquent Account Report", AlignHorzEnum.Center);
             Report.PageLayout.PageHeader.Style.Font = tFont1;
@@ -67,10 +67,10 @@ public partial class myReports
 
             tbl1.Style.Font = tFont2;
             tbl1.Cols[0].Style.Font = tFont3;
-            tbl1.Cols[0].Width = new Unit(1500, UnitTypeEnum.Twips);
-            tbl1.Cols[1].Width = new Unit(8000, UnitTypeEnum.Twips);
-            tbl1.Cols[2].Width = new Unit(500, UnitTypeEnum.Twips);
-            tbl1.Cols[3].Width = new Unit(500, UnitTypeEnum.Twips);
+            tbl1.Cols[0].Width = new Unit(1500, UnitTypeEnum.Twip);
+            tbl1.Cols[1].Width = new Unit(8000, UnitTypeEnum.Twip);
+            tbl1.Cols[2].Width = new Unit(500, UnitTypeEnum.Twip);
+            tbl1.Cols[3].Width = new Unit(500, UnitTypeEnum.Twip);
 
             tbl1.Cells[0, 0].Text = "Agency";
             tbl1.Cells[0, 1].Text = mdac.getAgencyFullName(mAgency1);
@@ -93,9 +93,9 @@ public partial class myReports
 
             tbl4.SplitHorzBehavior = SplitBehaviorEnum.SplitIfNeeded;
             tbl4.SplitVertBehavior = SplitBehaviorEnum.SplitIfNeeded;
-            tbl4.Cols[0].Width = new Unit(1500, UnitTypeEnum.Twips);
-            tbl4.Cols[1].Width = new Unit(5000, UnitTypeEnum.Twips);
-            tbl4.Cols[2].Width = new Unit(2000, UnitTypeEnum.Twips);
+            tbl4.Cols[0].Width = new Unit(1500, UnitTypeEnum.Twip);
+            tbl4.Cols[1].Width = new Unit(5000, UnitTypeEnum.Twip);
+            tbl4.Cols[2].Width = new Unit(2000, UnitTypeEnum.Twip);
             tbl4.Cols[0].Style.TextAlignHorz = AlignHorzEnum.Left;
             tbl4.Cols[1].Style.TextAlignHorz = AlignHorzEnum.Left;
             tbl4.Cols[2].Style.TextAlignHorz = AlignHorzEnum.Left;
@@ -165,11 +165,11 @@ public partial class myReports
                     RenderTable tbl5 = new RenderTable(Report);
                     tbl5.SplitHorzBehavior = SplitBehaviorEnum.SplitIfNeeded;
                     tbl5.SplitVertBehavior = SplitBehaviorEnum.SplitIfNeeded;
-                    tbl5.Cols[0].Width = new Unit(1500, UnitTypeEnum.Twips);
-                    tbl5.Cols[1].Width = new Unit(1500, UnitTypeEnum.Twips);
-                    tbl5.Cols[2].Width = new Unit(2500, UnitTypeEnum.Twips);
-                    tbl5.Cols[3].Width = new Unit(1500, UnitTypeEnum.Twips);
-                    tbl5.Cols[4].Width = new Unit(1500, UnitTypeEnum.Twips);
+                    tbl5.Cols[0].Width = new Unit(1500, UnitTypeEnum.Twip);
+                    tbl5.Cols[1].Width = new Unit(1500, UnitTypeEnum.Twip);
+                    tbl5.Cols[2].Width = new Unit(2500, UnitTypeEnum.Twip);
+                    tbl5.Cols[3].Width = new Unit(1500, UnitTypeEnum.Twip);
+                    tbl5.Cols[4].Width = new Unit(1500, UnitTypeEnum.Twip);
                     tbl5.Cols[0].Style.TextAlignHorz = AlignHorzEnum.Left;
                     tbl5.Cols[1].Style.TextAlignHorz = AlignHorzEnum.Left;
                     tbl5.Cols[2].Style.TextAlignHorz = AlignHorzEnum.Left;
@@ -212,9 +212,9 @@ public partial class myReports
                     RenderTable tbl6 = new RenderTable(Report);
                     tbl6.SplitHorzBehavior = SplitBehaviorEnum.SplitIfNeeded;
                     tbl6.SplitVertBehavior = SplitBehaviorEnum.SplitIfNeeded;
-                    tbl6.Cols[0].Width = new Unit(3000, UnitTypeEnum.Twips);
-                    tbl6.Cols[1].Width = new Unit(1500, UnitTypeEnum.Twips);
-                    tbl6.Cols[2].Width = new Unit(6000, UnitTypeEnum.Twips);
+                    tbl6.Cols[0].Width = new Unit(3000, UnitTypeEnum.Twip);
+                    tbl6.Cols[1].Width = new Unit(1500, UnitTypeEnum.Twip);
+                    tbl6.Cols[2].Width = new Unit(6000, UnitTypeEnum.Twip);
                     tbl6.Cols[0].Style.TextAlignHorz = AlignHorzEnum.Left;
                     tbl6.Cols[1].Style.TextAlignHorz = AlignHorzEnum.Right;
                     tbl6.Cols[2].Style.TextAlignHorz = AlignHorzEnum.Left;

@@ -84,10 +84,10 @@ public partial class myReports
             Report.Style.VisitedHyperlinkAttrs = Report.Style.HyperlinkAttrs;
 
             // set RPT layout
-            Report.PageLayout.PageSettings.RightMargin = new Unit(720, UnitTypeEnum.Twips);
-            Report.PageLayout.PageSettings.LeftMargin = new Unit(720, UnitTypeEnum.Twips);
-            Report.PageLayout.PageSettings.TopMargin = new Unit(720, UnitTypeEnum.Twips);
-            Report.PageLayout.PageSettings.BottomMargin = new Unit(720, UnitTypeEnum.Twips);
+            Report.PageLayout.PageSettings.RightMargin = new Unit(720, UnitTypeEnum.Twip);
+            Report.PageLayout.PageSettings.LeftMargin = new Unit(720, UnitTypeEnum.Twip);
+            Report.PageLayout.PageSettings.TopMargin = new Unit(720, UnitTypeEnum.Twip);
+            Report.PageLayout.PageSettings.BottomMargin = new Unit(720, UnitTypeEnum.Twip);
 
             Report.PageLayout.PageHeader = new RenderText("Receiving Correspondence", AlignHorzEnum.Center);
             Report.PageLayout.PageHeader.Style.Font = fontHdr;
@@ -104,10 +104,10 @@ public partial class myReports
             // Set Body Formats
             rtTop.Style.Font = fontBody;
             rtTop.Cols[0].Style.Font = fontBodyBold;
-            rtTop.Cols[0].Width = new Unit(1500, UnitTypeEnum.Twips);
-            rtTop.Cols[1].Width = new Unit(5000, UnitTypeEnum.Twips);
-            rtTop.Cols[2].Width = new Unit(2000, UnitTypeEnum.Twips);
-            rtTop.Cols[3].Width = new Unit(2000, UnitTypeEnum.Twips);
+            rtTop.Cols[0].Width = new Unit(1500, UnitTypeEnum.Twip);
+            rtTop.Cols[1].Width = new Unit(5000, UnitTypeEnum.Twip);
+            rtTop.Cols[2].Width = new Unit(2000, UnitTypeEnum.Twip);
+            rtTop.Cols[3].Width = new Unit(2000, UnitTypeEnum.Twip);
 
             // Title Information Top
             rtTop.Cells[0, 0].Text = "From:";
@@ -123,12 +123,12 @@ public partial class myReports
             Report.Body.Children.Add(new RenderText("\r\n"));
 
             // Set Column Formatting
-            rtBdy.Cols[0].Width = new Unit(1400, UnitTypeEnum.Twips);
-            rtBdy.Cols[1].Width = new Unit(3800, UnitTypeEnum.Twips);
-            rtBdy.Cols[2].Width = new Unit(1400, UnitTypeEnum.Twips);
-            rtBdy.Cols[3].Width = new Unit(1500, UnitTypeEnum.Twips);
-            rtBdy.Cols[4].Width = new Unit(1200, UnitTypeEnum.Twips);
-            rtBdy.Cols[5].Width = new Unit(1200, UnitTypeEnum.Twips);
+            rtBdy.Cols[0].Width = new Unit(1400, UnitTypeEnum.Twip);
+            rtBdy.Cols[1].Width = new Unit(3800, UnitTypeEnum.Twip);
+            rtBdy.Cols[2].Width = new Unit(1400, UnitTypeEnum.Twip);
+            rtBdy.Cols[3].Width = new Unit(1500, UnitTypeEnum.Twip);
+            rtBdy.Cols[4].Width = new Unit(1200, UnitTypeEnum.Twip);
+            rtBdy.Cols[5].Width = new Unit(1200, UnitTypeEnum.Twip);
 
             rtBdy.Cols[0].Style.TextAlignHorz = AlignHorzEnum.Left;
             rtBdy.Cols[1].Style.TextAlignHorz = AlignHorzEnum.Left;

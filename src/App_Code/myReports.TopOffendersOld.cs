@@ -79,10 +79,10 @@ public partial class myReports
             Report.Style.HyperlinkAttrs = attrs;
             Report.Style.VisitedHyperlinkAttrs = Report.Style.HyperlinkAttrs;
             // page layout
-            Report.PageLayout.PageSettings.RightMargin = new Unit(720, UnitTypeEnum.Twips);
-            Report.PageLayout.PageSettings.LeftMargin = new Unit(720, UnitTypeEnum.Twips);
-            Report.PageLayout.PageSettings.TopMargin = new Unit(720, UnitTypeEnum.Twips);
-            Report.PageLayout.PageSettings.BottomMargin = new Unit(720, UnitTypeEnum.Twips);
+            Report.PageLayout.PageSettings.RightMargin = new Unit(720, UnitTypeEnum.Twip);
+            Report.PageLayout.PageSettings.LeftMargin = new Unit(720, UnitTypeEnum.Twip);
+            Report.PageLayout.PageSettings.TopMargin = new Unit(720, UnitTypeEnum.Twip);
+            Report.PageLayout.PageSettings.BottomMargin = new Unit(720, UnitTypeEnum.Twip);
             // page header and footer
             Report.PageLayout.PageHeader = new RenderText("Top Offenders", AlignHorzEnum.Center);
             Report.PageLayout.PageHeader.Style.Font = fontHdr;
@@ -99,10 +99,10 @@ public partial class myReports
             // top section
             rtTop.Style.Font = fontBody;
             rtTop.Cols[0].Style.Font = fontBodyBold;
-            rtTop.Cols[0].Width = new Unit(1500, UnitTypeEnum.Twips);
-            rtTop.Cols[1].Width = new Unit(5000, UnitTypeEnum.Twips);
-            rtTop.Cols[2].Width = new Unit(2000, UnitTypeEnum.Twips);
-            rtTop.Cols[3].Width = new Unit(2000, UnitTypeEnum.Twips);
+            rtTop.Cols[0].Width = new Unit(1500, UnitTypeEnum.Twip);
+            rtTop.Cols[1].Width = new Unit(5000, UnitTypeEnum.Twip);
+            rtTop.Cols[2].Width = new Unit(2000, UnitTypeEnum.Twip);
+            rtTop.Cols[3].Width = new Unit(2000, UnitTypeEnum.Twip);
             rtTop.Cells[0, 0].Text = "From:";
             rtTop.Cells[0, 1].Text = dtFrom;
             rtTop.Cells[1, 0].Text = "Thru:";
@@ -117,11 +117,11 @@ public partial class myReports
             Report.Body.Children.Add(new RenderText("\r\n"));
 
             // body section
-            rtBdy.Cols[0].Width = new Unit(1500, UnitTypeEnum.Twips);
-            rtBdy.Cols[1].Width = new Unit(4500, UnitTypeEnum.Twips);
-            rtBdy.Cols[2].Width = new Unit(1500, UnitTypeEnum.Twips);
-            rtBdy.Cols[3].Width = new Unit(1500, UnitTypeEnum.Twips);
-            rtBdy.Cols[4].Width = new Unit(1500, UnitTypeEnum.Twips);
+            rtBdy.Cols[0].Width = new Unit(1500, UnitTypeEnum.Twip);
+            rtBdy.Cols[1].Width = new Unit(4500, UnitTypeEnum.Twip);
+            rtBdy.Cols[2].Width = new Unit(1500, UnitTypeEnum.Twip);
+            rtBdy.Cols[3].Width = new Unit(1500, UnitTypeEnum.Twip);
+            rtBdy.Cols[4].Width = new Unit(1500, UnitTypeEnum.Twip);
 
             // alignments
             rtBdy.Cols[0].Style.TextAlignHorz = AlignHorzEnum.Left;

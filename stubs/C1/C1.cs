@@ -105,7 +105,7 @@ namespace C1.Web.C1WebReport
 
 namespace C1.C1Preview
 {
-    public enum UnitTypeEnum { Document, Twip, Twips, TwipsPerInch }
+    public enum UnitTypeEnum { Document, Twip }
     public enum AlignHorzEnum { Left, Center, Right }
     public enum SplitBehaviorEnum { Auto, SplitIfNeeded }
     public enum PageBreakBehaviorEnum { Auto, MustBreak, BeforeStart }
