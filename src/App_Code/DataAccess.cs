@@ -179,14 +179,14 @@ public class myDataAccess
 
     public DataTable myDataTable(string mSQL)
     {
-        System.Data.DataTable myDataTablet = new DataTable();
+        System.Data.DataTable mTable = new DataTable();
         try
         {
             System.Data.OleDb.OleDbDataAdapter dAdapter =
                 new System.Data.OleDb.OleDbDataAdapter(mSQL, _connection);
-            dAdapter.Fill(myDataTablet);
+            dAdapter.Fill(mTable);
 
-            return myDataTablet;
+            return mTable;
         }
         catch (System.Exception ex)
         {
@@ -400,8 +400,6 @@ public class myDataAccess
             {
                 sCurrentStatus = getOneField("SELECT CurrentStatus FROM ALARM_COMPANIES WHERE AlarmNo = '" + sqlText(AlarmNo) + "'", false);
             }
-            System.Data.DataTable myDataTablet = myDataTable("SELECT * FROM ALARM_ACTIONS WHERE InvoiceNo = -1");
-            bool bLetterSent = false;
             string mCurDate = DateTime.Today.ToShortDateString();
             System.Text.StringBuilder q = new System.Text.StringBuilder("INSERT INTO ALARM_ACTIONS (");
             System.Text.StringBuilder vals = new System.Text.StringBuilder("VALUES (");
@@ -485,7 +483,6 @@ public class myDataAccess
             {
                 cmd.Parameters.Add("DateLetterSent", System.Data.OleDb.OleDbType.Date).Value = mCurDate;
                 cmd.Parameters.Add("LetterSent", System.Data.OleDb.OleDbType.Integer).Value = -1;
-                bLetterSent = true;
             }
             cmd.Parameters.Add("MonitoredBy", System.Data.OleDb.OleDbType.VarChar).Value = MonitoredBy;
             cmd.Parameters.Add("RelatedAlarmNo", System.Data.OleDb.OleDbType.VarChar).Value = RelatedAlarmNo;
@@ -535,7 +532,6 @@ public class myDataAccess
             conn = null;
 
             int iCnt;
-            myDataTablet = null;
 
             System.Data.OleDb.OleDbDataReader rstRecords = null;
           
@@ -1274,8 +1270,6 @@ public class myDataAccess
     {
         try
         {
-            System.Data.DataTable myDataTablet = 
-                myDataTable("SELECT * FROM ALARM_LICENSES WHERE AlarmNo = '-1'");
             string mCurDate = DateTime.Today.ToShortDateString();
             string sSQL = "UPDATE ALARM_LICENSES Set updated = ?, updatedby = ?, Notes = ? where AlarmNo = ?";
             string sField = "Notes";
@@ -1306,7 +1300,6 @@ public class myDataAccess
     {
         try
         {
-            System.Data.DataTable myDataTablet = myDataTable("SELECT * FROM ALARM_ACTIONS WHERE InvoiceNo = -1");
             System.Data.OleDb.OleDbDataReader rstRecords =
                 myDataReader("SELECT * FROM ALARM_ACTIONS WHERE InvoiceNo = " + toInt(mInvoiceNo).ToString());
             if (rstRecords.Read())
@@ -1709,8 +1702,7 @@ public class myDataAccess
             Num = Num+1;
             if (UpdateRecord("UPDATE LU2_DEFAULT Set " + mColName + " = " + Num.ToString() + " WHERE Agency = '" + Agency + "'") == 0) { return "-1"; }
 
-            string retValue = sPrefix;
-            return retValue;
+            return sPrefix;
             }
         }
         catch (System.Exception ex) { return "-1"; }
@@ -1758,7 +1750,6 @@ public class myDataAccess
                 notes = "Account(s) receiving '" + lettertype + "' letter\r\n\r\n" + notes;
             }
 
-            System.Data.DataTable myDataTablet = myDataTable("SELECT * FROM ALARM_NOTES WHERE AutoCount1 = -1");
             string mCurDate = DateTime.Today.ToShortDateString();
 
             System.Text.StringBuilder q = new System.Text.StringBuilder("INSERT INTO ALARM_NOTES (");
@@ -1800,7 +1791,6 @@ public class myDataAccess
     {
         try
         {
-            System.Data.DataTable myDataTablet = myDataTable("SELECT * FROM ALARM_NOTES WHERE AutoCount1 = -1");
             string mCurDate = DateTime.Today.ToShortDateString();
             string sDt = "";
             string sAssignTo = "";
@@ -1961,7 +1951,6 @@ public class myDataAccess
     {
         try
         {
-            System.Data.DataTable myDataTablet = myDataTable("SELECT * FROM ALARM_PAYMENTS WHERE InvoiceNo = -1");
             string mCurDate = DateTime.Today.ToShortDateString();
 
             System.Text.StringBuilder q = new System.Text.StringBuilder("INSERT INTO ALARM_PAYMENTS (");
@@ -2230,14 +2219,10 @@ public class myDataAccess
             {
                 if (mAlarmNo.Length > 2)
                 {
-                    string mt1 = mLettersFolder + "\\ALARMED\\";
-                    string mt2 = mLettersFolder + "\\ALARMED\\" + mAlarmNo.Substring(mAlarmNo.Length - 2);
                     ret = mLettersFolder + "\\ALARMED\\" + mAlarmNo.Substring(mAlarmNo.Length - 2) + "\\" + mAlarmNo;
                 }
                 else
                 {
-                    string mt1 = mLettersFolder + "\\ALARMED\\";
-                    string mt2 = mLettersFolder + "\\ALARMED\\" + mAlarmNo;
                     ret = mLettersFolder + "\\ALARMED\\" + mAlarmNo + "\\" + mAlarmNo;
                 }
             }
@@ -2250,14 +2235,10 @@ public class myDataAccess
                 mAlarmNo = mAlarmNo.Trim();
                 if (mAlarmNo.Length > 2)
                 {
-                    string mt1 = mLettersFolder + "\\COMPANY\\";
-                    string mt2 = mLettersFolder + "\\COMPANY\\" + mAlarmNo.Substring(mAlarmNo.Length - 2);
                     ret = mLettersFolder + "\\COMPANY\\" + mAlarmNo.Substring(mAlarmNo.Length - 2) + "\\" + mAlarmNo;
                 }
                 else
                 {
-                    string mt1 = mLettersFolder + "\\COMPANY\\";
-                    string mt2 = mLettersFolder + "\\COMPANY\\" + mAlarmNo;
                     ret = mLettersFolder + "\\COMPANY\\" + mAlarmNo + "\\" + mAlarmNo;
                 }
             }
@@ -2299,7 +2280,6 @@ public class myDataAccess
         bool bRet = false;
         try
         {
-            System.Data.DataTable myDataTablet = myDataTable("SELECT * FROM ALARM_TRAIL_AUDIT WHERE AutoCount1 = -1");
             string mCurDate = DateTime.Today.ToShortDateString();
             string mCurTime = System.DateTime.Now.ToShortTimeString();
 

@@ -98,8 +98,8 @@ using System.Data.OleDb;
 				mRequest += "&pabz=" + System.Web.HttpUtility.UrlEncode(mZip);
 				mRequest += "&pp=2";
 				mRequest += "&i=" + System.Web.HttpUtility.UrlEncode(mAlarmNo + "~" + mInvoices);
-				mRequest += "&m="  + "r";
-				mRequest += "&p="  + "1";
+				mRequest += "&m=r";
+				mRequest += "&p=1";
 			    mRequest += "&f=" + System.Web.HttpUtility.UrlEncode(mAlarmNo + "~" + mInvoices);
 				
 				

@@ -280,13 +280,11 @@ public partial class myReports
             Report.PageLayout.PageFooter.Style.Font = reportFootFont;
 
             //start creating rows needed info
-            RenderTable table1 = new RenderTable(Report);
 
             // set table style so that all cells use the same font and other formatting is similar
             RenderTable mt1 = new RenderTable(Report);
             RenderTable mt2 = new RenderTable(Report);
 
-            RenderTable mt4 = new RenderTable(Report);
 
             mt1.Style.Font = tableFlowFont;
 
@@ -391,13 +389,9 @@ public partial class myReports
 
             RenderText mText4 = new RenderText("Totals");
 
-
-            C1.C1Preview.C1LinkTargetUser mR2 = new C1.C1Preview.C1LinkTargetUser();
-
             mt2.Cells[mDataValueRows, 0].RenderObject = mText4;
             for (jj = 0; jj <= jx; jj++)
             {
-                mTemp = "a" + System.Convert.ToString(jj + 1);
                 mt2.Cells[mDataValueRows, jj + 2].Text = db.currency(mTotal[jj].ToString());
             }
 
@@ -418,8 +412,6 @@ public partial class myReports
         {
             throw;
         }
-
-        return "";
     }
 
     private DataTable CreateDataTable()
@@ -586,13 +578,11 @@ public partial class myReports
             Report.PageLayout.PageFooter.Children.Add(new C1.C1Preview.RenderText("[PageNo]", C1.C1Preview.AlignHorzEnum.Right));
             Report.PageLayout.PageFooter.Style.Font = reportFootFont;
 
-            RenderTable table1 = new RenderTable(Report);
 
             // set table style so that all cells use the same font and other formatting is similar
             RenderTable mt1 = new RenderTable(Report);
             RenderTable mt2 = new RenderTable(Report);
 
-            RenderTable mt4 = new RenderTable(Report);
 
             mt1.Style.Font = tableFlowFont;
 
@@ -666,10 +656,7 @@ public partial class myReports
             bool RowDisp = true;
 
             string mTemp;
-            string mTemp1;
-            string mTemp2;
             string mTemp3;
-            string mTemp4;
             string mTemp5;
 
             C1.C1Preview.RenderText mText;
@@ -861,8 +848,6 @@ public partial class myReports
         {
             throw;
         }
-
-        return "";
     }
 
 

@@ -62,7 +62,6 @@ public partial class myReports
 
 
             RenderTable tbl1 = new RenderTable(Report);
-            RenderTable tbl3 = new RenderTable(Report);
             RenderTable tbl4 = new RenderTable(Report);
 
             tbl1.Style.Font = tFont2;
@@ -122,9 +121,6 @@ public partial class myReports
 
                 if (skip)
                 {
-                    string mjo = mRead["Agency"].ToString() + mRead["LicType"].ToString() + mRead["AlarmNo"].ToString();
-                    string magency = mRead["Agency"].ToString();
-                    string mRecords = mRead["tCnt"].ToString();
 
                     string[] xx;
                     if (mLicType.Equals("AR"))

@@ -40,7 +40,7 @@ public partial class myReports
             // Set row & column widths in twips
             Report.DefaultUnit = UnitTypeEnum.Twip;
 
-            // 6. Set page header and footer
+            // Set page header and footer
             Report.PageLayout.PageHeader = new C1.C1Preview.RenderText("Hearing No: " + mHearingNo, AlignHorzEnum.Center);
             Report.PageLayout.PageHeader.Style.Font = HeadFont;
 
@@ -48,7 +48,7 @@ public partial class myReports
             Report.PageLayout.PageFooter.Children.Add(new RenderText("[PageNo]", AlignHorzEnum.Right));
             Report.PageLayout.PageFooter.Style.Font = SmallFont;
 
-            // 7. Start rendering
+            // Start rendering
             Report.StartDoc();
 
             OleDbDataReader drAR;
@@ -188,7 +188,6 @@ public partial class myReports
         {
             throw;
         }
-        return "";
     }
 
 

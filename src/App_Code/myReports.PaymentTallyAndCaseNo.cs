@@ -41,8 +41,6 @@ public partial class myReports
 
         RenderTable tblMain = new RenderTable(Report);
         RenderTable tblTitle = new RenderTable(Report);
-        RenderTable tblSurvey = new RenderTable(Report);
-        RenderTable tblHeaders = new RenderTable(Report);
         tblTitle.Style.Font = fontCalibri;
 
         tblTitle.Cols[0].Style.Font = fontBold;
@@ -69,7 +67,6 @@ public partial class myReports
         string strShare = "";
         string strActionType = "";
         string strCategory = "";
-        string strPaymentType = "";
         string strSQL = "";
 
         strActionType = " ActionType IN ('Payment','Escrow Credit') AND ";
@@ -361,7 +358,6 @@ public partial class myReports
         {
             throw;
         }
-        return "";
     }
     ////////////////////////////////////////////////////////////////////////////////////////
 
@@ -396,7 +392,7 @@ public partial class myReports
                 tblReg.Cols[0].Style.Font = fontBold;
                 tblReg.Cols[1].Style.Font = fontCalibriSmall;
 
-                tblReg.Cols[0].Width = (Unit)1500;
+                tblReg.Cols[0].Width = 1500;
 
                 if (reader.Read())
                 {
@@ -466,7 +462,7 @@ public partial class myReports
                         tblLic.Cols[0].Style.Font = fontBold;
                         tblLic.Cols[1].Style.Font = fontCalibriSmall;
 
-                        tblLic.Cols[0].Width = (Unit)1500;
+                        tblLic.Cols[0].Width = 1500;
                         tblLic.Rows[0].Style.BackColor = Color.LightGray;
                         tblLic.Rows[0].Style.TextAlignHorz = AlignHorzEnum.Center;
                         tblLic.Cells[0, 0].SpanCols = 2;

@@ -85,7 +85,7 @@ public partial class myReports
             rtTop.Cells[3, 0].Text = "Location";
             rtTop.Cells[3, 1].Text = mLocationType;
             Report.Body.Children.Add(rtTop);
-            Report.Body.Children.Add(new RenderText("" + "\r\n"));
+            Report.Body.Children.Add(new RenderText("\r\n"));
             rtBdy.Cols[0].Width = new Unit(1500, UnitTypeEnum.Twip);
             rtBdy.Cols[1].Width = new Unit(4500, UnitTypeEnum.Twip);
             rtBdy.Cols[2].Width = new Unit(1500, UnitTypeEnum.Twip);
@@ -99,11 +99,11 @@ public partial class myReports
             rtBdy.Rows.Insert(0, 1);
             rtBdy.RowGroups[0, 1].PageHeader = true;
             rtBdy.Rows[0].Style.Font = fontBodyBold;
-            rtBdy.Cells[0, 0].RenderObject = new RenderText("Account" + "\n" + "\r" + "Number");
+            rtBdy.Cells[0, 0].RenderObject = new RenderText("Account\n\rNumber");
             rtBdy.Cells[0, 1].RenderObject = new RenderText("Account Name");
-            rtBdy.Cells[0, 2].RenderObject = new RenderText("Alarm" + "\n" + "\r" + "Count");
-            rtBdy.Cells[0, 3].RenderObject = new RenderText("Amount" + "\n" + "\r" + "Charged");
-            rtBdy.Cells[0, 4].RenderObject = new RenderText("Total" + "\n" + "\r" + "Owed");
+            rtBdy.Cells[0, 2].RenderObject = new RenderText("Alarm\n\rCount");
+            rtBdy.Cells[0, 3].RenderObject = new RenderText("Amount\n\rCharged");
+            rtBdy.Cells[0, 4].RenderObject = new RenderText("Total\n\rOwed");
             rtBdy.Rows[0].Style.BackColor = Color.LightGray;
             int roww = 1;
             string cLicNo = "";
@@ -151,7 +151,7 @@ public partial class myReports
                 RenderText rtt1 = new RenderText(rdr["AlarmNo"].ToString());
                 C1LinkTarget t1 = new C1LinkTargetUser();
                 rtt1.Hyperlink = new C1Hyperlink(t1);
-                rtt1.Hyperlink.UserData = "AR" + "~" + rdr["AlarmNo"].ToString();
+                rtt1.Hyperlink.UserData = "AR~" + rdr["AlarmNo"].ToString();
                 rtBdy.Cells[roww, 0].RenderObject = rtt1;
                 rtBdy.Cells[roww, 1].Text = cLicNo;
                 rtBdy.Cells[roww, 2].Text = rdr["tCnt"].ToString();
