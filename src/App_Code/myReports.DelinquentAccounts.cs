@@ -101,12 +101,12 @@ public partial class myReports
 
             RowCnt = 0;
 
-            Boolean skip;
-            skip = true;
+            Boolean mInclude;
+            mInclude = true;
 
             while (mRead.Read())
             {
-                skip = true;
+                mInclude = true;
                 string mAlarmNo;
                 mAlarmNo = mRead["AlarmNo"].ToString();
                 string mLicType;
@@ -116,32 +116,32 @@ public partial class myReports
 
                 if (mLicType.Equals("AR"))
                 {
-                    skip = mdac.getOneField("SELECT Bankrupt FROM ALARM_LICENSES WHERE AlarmNo = '" + mAlarmNoSql + "'", true).Equals("0");
+                    mInclude = mdac.getOneField("SELECT Bankrupt FROM ALARM_LICENSES WHERE AlarmNo = '" + mAlarmNoSql + "'", true).Equals("0");
                 }
 
-                if (skip)
+                if (mInclude)
                 {
 
-                    string[] xx;
+                    string[] mStatusPhones;
                     if (mLicType.Equals("AR"))
                     {
-                        xx = mdac.getXXFields("SELECT CurrentStatus, Phone1, Phone2 FROM ALARM_LICENSES WHERE AlarmNo = '" + mAlarmNoSql + "'", 3);
+                        mStatusPhones = mdac.getXXFields("SELECT CurrentStatus, Phone1, Phone2 FROM ALARM_LICENSES WHERE AlarmNo = '" + mAlarmNoSql + "'", 3);
                     }
                     else
                     {
-                        xx = mdac.getXXFields("SELECT CurrentStatus, Phone1, Phone2 FROM ALARM_COMPANIES WHERE AlarmNo = '" + mAlarmNoSql + "'", 3);
+                        mStatusPhones = mdac.getXXFields("SELECT CurrentStatus, Phone1, Phone2 FROM ALARM_COMPANIES WHERE AlarmNo = '" + mAlarmNoSql + "'", 3);
                     }
 
                     string maddress = mdac.getNameAndAddress(mAlarmNo, mLicType);
 
-                    RenderText tp = new RenderText(mRead["AlarmNo"].ToString() + "\r\n" + xx[0].ToString());
+                    RenderText tp = new RenderText(mRead["AlarmNo"].ToString() + "\r\n" + mStatusPhones[0]);
                     tp.Hyperlink = new C1Hyperlink(new C1LinkTargetUser());
                     tp.Hyperlink.UserData = mLicType + "~" + mRead["AlarmNo"].ToString();
 
                     tbl4.Cells[RowCnt, 0].RenderObject = tp;
-                    tbl4.Cells[RowCnt, 0].Text = mAlarmNo + "\r\n" + xx[0].ToString();
+                    tbl4.Cells[RowCnt, 0].Text = mAlarmNo + "\r\n" + mStatusPhones[0];
                     tbl4.Cells[RowCnt, 1].Text = maddress;
-                    tbl4.Cells[RowCnt, 2].Text = xx[1].ToString() + "\r\n" + xx[2].ToString();
+                    tbl4.Cells[RowCnt, 2].Text = mStatusPhones[1] + "\r\n" + mStatusPhones[2];
                     tbl4.Rows[RowCnt].Style.BackColor = Color.LightGray;
                     RowCnt += 1;
 

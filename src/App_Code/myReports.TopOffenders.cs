@@ -12,36 +12,34 @@ public partial class myReports
     {
         try
         {
-            string ADD1 = "";
-            string ADD2 = "";
-            string AGENCY1 = "";
-            string AGENCY2 = "";
-            string SQL = "";
-            string COUNTED = " AND ALARM_ACTIONS.IgnoreAlarm = 0 ";
-            string RESPONSIBLEPARTY = " AND ALARM_ACTIONS.IgnoreAlarm = 0 ";
+            string sLocationType = "";
+            string sAgency = "";
+            string sActionAgency = "";
+            string sqlStmt = "";
+            string sqlIgnore = " AND ALARM_ACTIONS.IgnoreAlarm = 0 ";
             mLocationType = mLocationType.Trim();
-            string FROMDATE = (dtFrom ?? "").Replace("'", "''");
-            string THRUDATE = (dtThru ?? "").Replace("'", "''");
-            string MINIMUM = System.Convert.ToInt32(mMinimum).ToString();
+            string sFrom = (dtFrom ?? "").Replace("'", "''");
+            string sThru = (dtThru ?? "").Replace("'", "''");
+            string sMinimum = System.Convert.ToInt32(mMinimum).ToString();
             if (!mLocationType.Equals("ALL") && !mLocationType.Equals(""))
             {
-                ADD1 = " AND ALARM_LICENSES.LocationType = '" + mLocationType.Replace("'", "''") + "' ";
+                sLocationType = " AND ALARM_LICENSES.LocationType = '" + mLocationType.Replace("'", "''") + "' ";
             }
             if (!mAgency1.Equals("<ALL>"))
             {
-                AGENCY1 = " AND ALARM_LICENSES.Agency = '" + mAgency1.Replace("'", "''") + "' ";
-                AGENCY2 = " AND ALARM_ACTIONS.Agency = '" + mAgency1.Replace("'", "''") + "' ";
+                sAgency = " AND ALARM_LICENSES.Agency = '" + mAgency1.Replace("'", "''") + "' ";
+                sActionAgency = " AND ALARM_ACTIONS.Agency = '" + mAgency1.Replace("'", "''") + "' ";
             }
             if (mACLimit.Equals(""))
             {
-                SQL = "SELECT ALARM_ACTIONS.AlarmNo, ALARM_ACTIONS.LicType, ALARM_LICENSES.Agency, Count(ALARM_ACTIONS.CaseNo) As tCnt, SUM(ALARM_ACTIONS.charge) as TCharged, SUM(Charge - ((Payment - Refund) + Adjudication)) As tOwed FROM ALARM_ACTIONS, ALARM_LICENSES WHERE ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " + AGENCY1 + ADD1 + ADD2 + COUNTED + " AND ALARM_ACTIONS.incidentDate BETWEEN '" + FROMDATE + "' AND '" + THRUDATE + "' GROUP by ALARM_ACTIONS.alarmNo, ALARM_ACTIONS.LicType, ALARM_LICENSES.Agency HAVING Count(ALARM_ACTIONS.CaseNo) >= " + MINIMUM + " ORDER BY Count(ALARM_ACTIONS.CaseNo) DESC";
+                sqlStmt = "SELECT ALARM_ACTIONS.AlarmNo, ALARM_ACTIONS.LicType, ALARM_LICENSES.Agency, Count(ALARM_ACTIONS.CaseNo) As tCnt, SUM(ALARM_ACTIONS.charge) as TCharged, SUM(Charge - ((Payment - Refund) + Adjudication)) As tOwed FROM ALARM_ACTIONS, ALARM_LICENSES WHERE ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " + sAgency + sLocationType + sqlIgnore + " AND ALARM_ACTIONS.incidentDate BETWEEN '" + sFrom + "' AND '" + sThru + "' GROUP by ALARM_ACTIONS.alarmNo, ALARM_ACTIONS.LicType, ALARM_LICENSES.Agency HAVING Count(ALARM_ACTIONS.CaseNo) >= " + sMinimum + " ORDER BY Count(ALARM_ACTIONS.CaseNo) DESC";
             }
             else
             {
-                SQL = "SELECT ALARM_ACTIONS.AlarmNo, ALARM_ACTIONS.LicType, ALARM_LICENSES.Agency, Count(ALARM_ACTIONS.CaseNo) As tCnt, SUM(ALARM_ACTIONS.charge) as TCharged, SUM(Charge - ((Payment - Refund) + Adjudication)) As tOwed FROM ALARM_ACTIONS, ALARM_LICENSES WHERE ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " + AGENCY1 + ADD1 + ADD2 + COUNTED + " AND " + mACLimit + " AND ALARM_ACTIONS.incidentDate BETWEEN '" + FROMDATE + "' AND '" + THRUDATE + "' GROUP by ALARM_ACTIONS.alarmNo, ALARM_ACTIONS.LicType, ALARM_LICENSES.Agency HAVING Count(ALARM_ACTIONS.CaseNo) >= " + MINIMUM + " ORDER BY Count(ALARM_ACTIONS.CaseNo) DESC";
+                sqlStmt = "SELECT ALARM_ACTIONS.AlarmNo, ALARM_ACTIONS.LicType, ALARM_LICENSES.Agency, Count(ALARM_ACTIONS.CaseNo) As tCnt, SUM(ALARM_ACTIONS.charge) as TCharged, SUM(Charge - ((Payment - Refund) + Adjudication)) As tOwed FROM ALARM_ACTIONS, ALARM_LICENSES WHERE ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " + sAgency + sLocationType + sqlIgnore + " AND " + mACLimit + " AND ALARM_ACTIONS.incidentDate BETWEEN '" + sFrom + "' AND '" + sThru + "' GROUP by ALARM_ACTIONS.alarmNo, ALARM_ACTIONS.LicType, ALARM_LICENSES.Agency HAVING Count(ALARM_ACTIONS.CaseNo) >= " + sMinimum + " ORDER BY Count(ALARM_ACTIONS.CaseNo) DESC";
             }
-            myDataAccess conn = new myDataAccess(mConnection);
-            OleDbDataReader rdr = conn.myDataReader(SQL);
+            myDataAccess data = new myDataAccess(mConnection);
+            OleDbDataReader rdr = data.myDataReader(sqlStmt);
             if (!rdr.HasRows)
             {
                 rdr.Close();
@@ -81,7 +79,7 @@ public partial class myReports
             rtTop.Cells[1, 0].Text = "Thru:";
             rtTop.Cells[1, 1].Text = dtThru;
             rtTop.Cells[2, 0].Text = "Agency";
-            rtTop.Cells[2, 1].Text = conn.getAgencyFullName(mAgency1);
+            rtTop.Cells[2, 1].Text = data.getAgencyFullName(mAgency1);
             rtTop.Cells[3, 0].Text = "Location";
             rtTop.Cells[3, 1].Text = mLocationType;
             Report.Body.Children.Add(rtTop);
@@ -105,72 +103,72 @@ public partial class myReports
             rtBdy.Cells[0, 3].RenderObject = new RenderText("Amount\n\rCharged");
             rtBdy.Cells[0, 4].RenderObject = new RenderText("Total\n\rOwed");
             rtBdy.Rows[0].Style.BackColor = Color.LightGray;
-            int roww = 1;
-            string cLicNo = "";
-            int ii = 0;
-            int jj = 0;
+            int row = 1;
+            string sAcntName = "";
+            int iAccounts = 0;
+            int iAlarms = 0;
             double dTAmt = 0;
             double dTOwed = 0;
             while (rdr.Read())
             {
-                ii++;
-                jj += System.Convert.ToInt32(rdr["tCnt"].ToString());
+                iAccounts++;
+                iAlarms += System.Convert.ToInt32(rdr["tCnt"].ToString());
                 dTAmt += System.Convert.ToDouble(rdr["tCharged"].ToString());
                 dTOwed += System.Convert.ToDouble(rdr["tOwed"].ToString());
                 string cAddress = "";
                 string cPhones = "";
-                string LABEL = rdr["AlarmNo"].ToString();
-                OleDbDataReader r1 = conn.myDataReader("SELECT LastName, FirstName, StrNum, FullStreet, Suite, City, State, Zip, PhoneCaptions, Phone1, Phone2 FROM ALARM_LICENSES WHERE AlarmNo = '" + LABEL.Replace("'", "''") + "'");
+                string sAlarmNo = rdr["AlarmNo"].ToString();
+                OleDbDataReader r1 = data.myDataReader("SELECT LastName, FirstName, StrNum, FullStreet, Suite, City, State, Zip, PhoneCaptions, Phone1, Phone2 FROM ALARM_LICENSES WHERE AlarmNo = '" + sAlarmNo.Replace("'", "''") + "'");
                 if (r1.Read())
                 {
                     if (r1["FirstName"].ToString().Equals(string.Empty))
                     {
-                        cLicNo = r1["LastName"].ToString();
+                        sAcntName = r1["LastName"].ToString();
                     }
                     else
                     {
-                        cLicNo = r1["LastName"].ToString() + ", " + r1["FirstName"].ToString();
+                        sAcntName = r1["LastName"].ToString() + ", " + r1["FirstName"].ToString();
                     }
                     if (bDetails)
                     {
                         cAddress = r1["StrNum"].ToString() + " " + r1["FullStreet"].ToString() + (r1["Suite"].ToString().Equals("") ? "" : " #" + r1["Suite"].ToString());
                         cAddress = cAddress + "\r\n" + r1["City"].ToString() + ", " + r1["State"].ToString() + " " + r1["Zip"].ToString();
-                        string pc = r1["PhoneCaptions"].ToString().Trim() ;
-                        if (pc.Length <= 5) { pc += "Ph Ph Ph"; }
-                        cPhones = pc.Substring(0, 3) + ": " + r1["Phone1"].ToString().Trim();
-                        cPhones = cPhones + "\r\n" + pc.Substring(3, 3) + ": " + r1["Phone2"].ToString().Trim();
+                        string sCaptions = r1["PhoneCaptions"].ToString().Trim() ;
+                        if (sCaptions.Length <= 5) { sCaptions += "Ph Ph Ph"; }
+                        cPhones = sCaptions.Substring(0, 3) + ": " + r1["Phone1"].ToString().Trim();
+                        cPhones = cPhones + "\r\n" + sCaptions.Substring(3, 3) + ": " + r1["Phone2"].ToString().Trim();
                     }
                 }
                 else
                 {
-                    cLicNo = "";
+                    sAcntName = "";
                 }
                 r1.Close();
                 r1 = null;
-                cLicNo = cLicNo.Trim();
+                sAcntName = sAcntName.Trim();
                 RenderText rtt1 = new RenderText(rdr["AlarmNo"].ToString());
                 C1LinkTarget t1 = new C1LinkTargetUser();
                 rtt1.Hyperlink = new C1Hyperlink(t1);
                 rtt1.Hyperlink.UserData = "AR~" + rdr["AlarmNo"].ToString();
-                rtBdy.Cells[roww, 0].RenderObject = rtt1;
-                rtBdy.Cells[roww, 1].Text = cLicNo;
-                rtBdy.Cells[roww, 2].Text = rdr["tCnt"].ToString();
-                rtBdy.Cells[roww, 3].Text = conn.currency(rdr["tCharged"].ToString());
-                rtBdy.Cells[roww, 4].Text = conn.currency(rdr["tOwed"].ToString());
-                roww++;
+                rtBdy.Cells[row, 0].RenderObject = rtt1;
+                rtBdy.Cells[row, 1].Text = sAcntName;
+                rtBdy.Cells[row, 2].Text = rdr["tCnt"].ToString();
+                rtBdy.Cells[row, 3].Text = data.currency(rdr["tCharged"].ToString());
+                rtBdy.Cells[row, 4].Text = data.currency(rdr["tOwed"].ToString());
+                row++;
                 if (bDetails)
                 {
-                    rtBdy.Cells[roww, 1].Text = cAddress;
-                    rtBdy.Cells[roww, 3].Text = cPhones;
-                    rtBdy.Cells[roww, 3].SpanCols = 2;
-                    rtBdy.Cells[roww, 3].Style.TextAlignHorz = AlignHorzEnum.Left ;
-                    roww++;
+                    rtBdy.Cells[row, 1].Text = cAddress;
+                    rtBdy.Cells[row, 3].Text = cPhones;
+                    rtBdy.Cells[row, 3].SpanCols = 2;
+                    rtBdy.Cells[row, 3].Style.TextAlignHorz = AlignHorzEnum.Left ;
+                    row++;
                 }
                 if (bDetails)
                 {
                     string cRPName = "";
                     string cRPPhones = "";
-                    r1 = conn.myDataReader("SELECT LastName, FirstName, StrNum, FullStreet, Suite, City, State, Zip, PhoneCaptions, Phone1, Phone2 FROM ALARM_RELATED_NAMES WHERE PersonType = 'Responsible Party' AND LicType = 'AR' AND AlarmNo = '" + LABEL.Replace("'", "''") + "'");
+                    r1 = data.myDataReader("SELECT LastName, FirstName, StrNum, FullStreet, Suite, City, State, Zip, PhoneCaptions, Phone1, Phone2 FROM ALARM_RELATED_NAMES WHERE PersonType = 'Responsible Party' AND LicType = 'AR' AND AlarmNo = '" + sAlarmNo.Replace("'", "''") + "'");
                     if (r1.Read())
                     {
                         if (r1["FirstName"].ToString().Equals(string.Empty))
@@ -183,22 +181,22 @@ public partial class myReports
                         }
                         cRPName = cRPName + "\r\n" + r1["StrNum"].ToString() + " " + r1["FullStreet"].ToString() + (r1["Suite"].ToString().Equals("") ? "" : " #" + r1["Suite"].ToString());
                         cRPName = cRPName + "\r\n" + r1["City"].ToString() + ", " + r1["State"].ToString() + " " + r1["Zip"].ToString();
-                        string pc = r1["PhoneCaptions"].ToString() ;
-                        if (pc.Length < 6) { pc += "Ph Ph Ph "; }
-                        cRPPhones = pc.Substring(0, 3) + ": " + r1["Phone1"].ToString().Trim();
-                        cRPPhones = cRPPhones + "\r\n" + pc.Substring(3, 3) + ": " + r1["Phone2"].ToString().Trim();
+                        string sCaptions = r1["PhoneCaptions"].ToString() ;
+                        if (sCaptions.Length < 6) { sCaptions += "Ph Ph Ph "; }
+                        cRPPhones = sCaptions.Substring(0, 3) + ": " + r1["Phone1"].ToString().Trim();
+                        cRPPhones = cRPPhones + "\r\n" + sCaptions.Substring(3, 3) + ": " + r1["Phone2"].ToString().Trim();
                     }
                     r1.Close();
-                    rtBdy.Cells[roww, 0].Text = "    RP";
-                    rtBdy.Cells[roww, 1].Text = cRPName;
-                    rtBdy.Cells[roww, 3].Text = cRPPhones;
-                    rtBdy.Cells[roww, 3].SpanCols = 2;
-                    rtBdy.Cells[roww, 3].Style.TextAlignHorz = AlignHorzEnum.Left;
-                    roww++;
+                    rtBdy.Cells[row, 0].Text = "    RP";
+                    rtBdy.Cells[row, 1].Text = cRPName;
+                    rtBdy.Cells[row, 3].Text = cRPPhones;
+                    rtBdy.Cells[row, 3].SpanCols = 2;
+                    rtBdy.Cells[row, 3].Style.TextAlignHorz = AlignHorzEnum.Left;
+                    row++;
                 }
                 if (bDetails)
                 {
-                    r1 = conn.myDataReader("SELECT CaseNo, IncidentDate, IgnoreAlarm, AlarmCount FROM ALARM_ACTIONS WHERE AlarmNo = '" + LABEL.Replace("'", "''") + "' AND incidentDate BETWEEN " + conn.searchDate(dtFrom) + " AND " + conn.searchDate(dtThru) + AGENCY2 + RESPONSIBLEPARTY + " ORDER by IncidentDate");
+                    r1 = data.myDataReader("SELECT CaseNo, IncidentDate, IgnoreAlarm, AlarmCount FROM ALARM_ACTIONS WHERE AlarmNo = '" + sAlarmNo.Replace("'", "''") + "' AND incidentDate BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) + sActionAgency + sqlIgnore + " ORDER by IncidentDate");
                     if (r1.HasRows)
                     {
                         RenderTable rTable1 = new RenderTable();
@@ -217,44 +215,44 @@ public partial class myReports
                         rTable1.Cells[0, 4].Text = "Count";
                         rTable1.Cells[0, 5].Text = "Sqnc";
                         rTable1.Rows[0].Style.Font = fontBodyBold;
-                        int kk = 1;
+                        int iSeq = 1;
                         while (r1.Read())
                         {
                             string caseNo = r1["CaseNo"].ToString();
-                            string incidentDate = conn.shortDate(r1["IncidentDate"].ToString());
-                            string CATEGORY = conn.getOneField("SELECT IncidentTime FROM ALARM_RESPONSES WHERE CaseNo = '" + caseNo.Replace("'", "''") + "'", false);
-                            string CALLTYPE = conn.getOneField("SELECT IncidentType FROM ALARM_RESPONSES WHERE CaseNo = '" + caseNo.Replace("'", "''") + "'", false);
+                            string incidentDate = data.shortDate(r1["IncidentDate"].ToString());
+                            string incidentTime = data.getOneField("SELECT IncidentTime FROM ALARM_RESPONSES WHERE CaseNo = '" + caseNo.Replace("'", "''") + "'", false);
+                            string callType = data.getOneField("SELECT IncidentType FROM ALARM_RESPONSES WHERE CaseNo = '" + caseNo.Replace("'", "''") + "'", false);
                             string isIgnored = r1["IgnoreAlarm"].ToString().Equals("0") ? "Counted" : "Ignored";
                             string alarmCount = r1["AlarmCount"].ToString();
-                            rTable1.Cells[kk, 0].Text = caseNo;
-                            rTable1.Cells[kk, 1].Text = incidentDate + (CATEGORY.Equals("") ? "" : "@" + CATEGORY);
-                            rTable1.Cells[kk, 2].Text = (CALLTYPE.Length > 6) ? CALLTYPE.Substring(0, 6) : CALLTYPE;
-                            rTable1.Cells[kk, 3].Text = isIgnored;
-                            rTable1.Cells[kk, 4].Text = alarmCount;
-                            rTable1.Cells[kk, 5].Text = kk.ToString();
-                            kk++;
+                            rTable1.Cells[iSeq, 0].Text = caseNo;
+                            rTable1.Cells[iSeq, 1].Text = incidentDate + (incidentTime.Equals("") ? "" : "@" + incidentTime);
+                            rTable1.Cells[iSeq, 2].Text = (callType.Length > 6) ? callType.Substring(0, 6) : callType;
+                            rTable1.Cells[iSeq, 3].Text = isIgnored;
+                            rTable1.Cells[iSeq, 4].Text = alarmCount;
+                            rTable1.Cells[iSeq, 5].Text = iSeq.ToString();
+                            iSeq++;
                         }
-                        rtBdy.Cells[roww, 1].RenderObject = rTable1;
-                        rtBdy.Cells[roww, 1].SpanCols = 4;
-                        rtBdy.Cells[roww, 1].Style.TextAlignHorz = AlignHorzEnum.Left;
-                        roww++;
+                        rtBdy.Cells[row, 1].RenderObject = rTable1;
+                        rtBdy.Cells[row, 1].SpanCols = 4;
+                        rtBdy.Cells[row, 1].Style.TextAlignHorz = AlignHorzEnum.Left;
+                        row++;
                     }
                     r1.Close();
                 }
                 if (bDetails)
                 {
-                    rtBdy.Cells[roww, 0].Text = " ";
-                    roww++;
+                    rtBdy.Cells[row, 0].Text = " ";
+                    row++;
                 }
             }
             rdr.Close();
             rdr = null;
-            rtBdy.Cells[roww, 0].Text = "Totals";
-            rtBdy.Cells[roww, 1].Text = ii.ToString();
-            rtBdy.Cells[roww, 2].Text = jj.ToString();
-            rtBdy.Cells[roww, 3].Text = dTAmt.ToString("C");
-            rtBdy.Cells[roww, 4].Text = dTOwed.ToString("C");
-            rtBdy.Rows[roww].Style.Font = fontBodyBold;
+            rtBdy.Cells[row, 0].Text = "Totals";
+            rtBdy.Cells[row, 1].Text = iAccounts.ToString();
+            rtBdy.Cells[row, 2].Text = iAlarms.ToString();
+            rtBdy.Cells[row, 3].Text = dTAmt.ToString("C");
+            rtBdy.Cells[row, 4].Text = dTOwed.ToString("C");
+            rtBdy.Rows[row].Style.Font = fontBodyBold;
             Report.Body.Children.Add(rtBdy);
             Report.EndDoc();
             Report.Generate();
