@@ -1246,7 +1246,7 @@ public class myDataAccess
             cmd.Parameters.Add("ID1", System.Data.OleDb.OleDbType.VarChar).Value = mID1;
             cmd.Parameters.Add("ID2", System.Data.OleDb.OleDbType.VarChar).Value = mID2;
             cmd.Parameters.Add("ID1Caption", System.Data.OleDb.OleDbType.VarChar).Value = mID1Caption;
-            cmd.Parameters.Add("ID1Caption", System.Data.OleDb.OleDbType.VarChar).Value = mID2Caption;
+            cmd.Parameters.Add("ID2Caption", System.Data.OleDb.OleDbType.VarChar).Value = mID2Caption;
 
             cmd.ExecuteNonQuery();
 

@@ -74,20 +74,16 @@ using System.Data.OleDb;
 			try
 			{
 				string mRequest;
-				string mExpireMMToUse;
-				string mExpireYYToUse;
 			
 				mRequest = "";
-				mExpireMMToUse = mExpireMM;
-				mExpireYYToUse = mExpireYY;
 			
 				mRequest += "a=" + _Account;
 				mRequest += "&s=" + _Password;
 				mRequest += "&o=" + System.Web.HttpUtility.UrlEncode(mAmount); 
 
 				mRequest += "&pac=" + System.Web.HttpUtility.UrlEncode(mCC); 
-				mRequest += "&pax=" + System.Web.HttpUtility.UrlEncode(mExpireMMToUse);
-				mRequest += "&pap=" + System.Web.HttpUtility.UrlEncode(mExpireYYToUse);
+				mRequest += "&pax=" + System.Web.HttpUtility.UrlEncode(mExpireMM);
+				mRequest += "&pap=" + System.Web.HttpUtility.UrlEncode(mExpireYY);
 				mRequest += "&pav=" + System.Web.HttpUtility.UrlEncode(mCVV);
 				
 				mRequest += "&paba=" + System.Web.HttpUtility.UrlEncode(mLastName);
@@ -104,8 +100,7 @@ using System.Data.OleDb;
 				
 				
 				ASCIIEncoding encoding = new ASCIIEncoding();
-				string postData = mRequest ;
-				byte[] postBytes = encoding.GetBytes(postData);
+				byte[] postBytes = encoding.GetBytes(mRequest);
 
 				HttpWebRequest myRequest = (HttpWebRequest)WebRequest.Create(_Website);
 				myRequest.Method = "POST";
@@ -143,10 +138,7 @@ using System.Data.OleDb;
 					return false;
 				}
 			
-				string zz;
-				zz = resp[x].ToString();
-			
-				if(!zz.Equals("c=2"))
+				if(!resp[x].Equals("c=2"))
 				{
 					string msg;
 					
@@ -154,7 +146,7 @@ using System.Data.OleDb;
 					x=getRow(resp,"m=");
 					if(x>-1)
 					{
-						msg = resp[x].ToString();
+						msg = resp[x];
 						msg = msg.Replace("m=","");
 						_Error = "Error = " + msg ;
 					}
@@ -176,10 +168,7 @@ using System.Data.OleDb;
 				x=getRow(resp,"o=");
 				if(x>-1)
 				{
-					string ss;
-					
-					ss = resp[x].ToString();
-					_TransactionCode = ss.Replace("o=","");
+					_TransactionCode = resp[x].Replace("o=","");
 				
 				}
             
@@ -194,13 +183,9 @@ using System.Data.OleDb;
 				{
 					if(!mAlarmNo.Equals(""))
 					{
-						string zz;
-						string zz2;
-						zz = mAlarmNo;
-						zz2 = mInvoices;
 						myDataAccess oData;
 						oData = new myDataAccess(_Connection);
-						oData.addActionRecord("<Default>",zz,"AR","Online Payment Error","0","0","0","0",false,"","",0,0,0,"","",0,"","Online payment error occurred attempting to pay through Link2Gov on invoice(s) " + zz2 + "\r\nError: " + x.Message.ToString()
+						oData.addActionRecord("<Default>",mAlarmNo,"AR","Online Payment Error","0","0","0","0",false,"","",0,0,0,"","",0,"","Online payment error occurred attempting to pay through Link2Gov on invoice(s) " + mInvoices + "\r\nError: " + x.Message
 							,"","",0,0,0);
 					}
 				}
@@ -216,8 +201,7 @@ using System.Data.OleDb;
 		{
 			for(int x=0;x<r.Length;x++)
 			{
-				string z =	r[x].ToString();
-				if(z.IndexOf(mFind)>-1)
+				if(r[x].IndexOf(mFind)>-1)
 				{
 					return x;
 				}

@@ -495,40 +495,25 @@ using System.Data.OleDb;
                 // Get Companies
 				if(mLicType.Equals("AR"))
 				{
-					string[] xrs;
-					string[] xrs1;
-					string[] xrs2;
-					string[] xrs3;
-					xrs = data.getXXFields("SELECT CompanyName, Phone1 FROM ALARM_COMPANIES WHERE AlarmNo = '" + sqlText(mMonitoredBy) + "'",2);
-					xrs1 = data.getXXFields("SELECT CompanyName, Phone1 FROM ALARM_COMPANIES WHERE AlarmNo = '" + sqlText(mSoldBy) + "'",2);
-					xrs2 = data.getXXFields("SELECT CompanyName, Phone1 FROM ALARM_COMPANIES WHERE AlarmNo = '" + sqlText(mServicedBy) + "'",2);
-					xrs3 = data.getXXFields("SELECT CompanyName, Phone1 FROM ALARM_COMPANIES WHERE AlarmNo = '" + sqlText(mInstalledBy) + "'",2);
+					string[] mMonitoredByCo;
+					string[] mSoldByCo;
+					string[] mServicedByCo;
+					string[] mInstalledByCo;
+					mMonitoredByCo = data.getXXFields("SELECT CompanyName, Phone1 FROM ALARM_COMPANIES WHERE AlarmNo = '" + sqlText(mMonitoredBy) + "'",2);
+					mSoldByCo = data.getXXFields("SELECT CompanyName, Phone1 FROM ALARM_COMPANIES WHERE AlarmNo = '" + sqlText(mSoldBy) + "'",2);
+					mServicedByCo = data.getXXFields("SELECT CompanyName, Phone1 FROM ALARM_COMPANIES WHERE AlarmNo = '" + sqlText(mServicedBy) + "'",2);
+					mInstalledByCo = data.getXXFields("SELECT CompanyName, Phone1 FROM ALARM_COMPANIES WHERE AlarmNo = '" + sqlText(mInstalledBy) + "'",2);
 
 					try
 					{
-						_wr.Report.Fields["lblMonitoredByName"].Text  = xrs[0].ToString();
+						_wr.Report.Fields["lblMonitoredByName"].Text  = mMonitoredByCo[0];
 					}
 					catch
 					{
 					}
 					try
 					{
-						_wr.Report.Fields["lblMonitoredByPhone1"].Text  = xrs[1].ToString();
-					}
-					catch
-					{
-					}
-					
-					try
-					{
-						_wr.Report.Fields["lblSoldByName"].Text  = xrs1[0].ToString();
-					}
-					catch
-					{
-					}
-					try
-					{
-						_wr.Report.Fields["lblSoldByPhone1"].Text  = xrs1[1].ToString();
+						_wr.Report.Fields["lblMonitoredByPhone1"].Text  = mMonitoredByCo[1];
 					}
 					catch
 					{
@@ -536,14 +521,14 @@ using System.Data.OleDb;
 					
 					try
 					{
-						_wr.Report.Fields["lblServicedByName"].Text  = xrs2[0].ToString();
+						_wr.Report.Fields["lblSoldByName"].Text  = mSoldByCo[0];
 					}
 					catch
 					{
 					}
 					try
 					{
-						_wr.Report.Fields["lblServicedByPhone1"].Text  = xrs2[1].ToString();
+						_wr.Report.Fields["lblSoldByPhone1"].Text  = mSoldByCo[1];
 					}
 					catch
 					{
@@ -551,14 +536,29 @@ using System.Data.OleDb;
 					
 					try
 					{
-						_wr.Report.Fields["lblInstalledByName"].Text  = xrs3[0].ToString();
+						_wr.Report.Fields["lblServicedByName"].Text  = mServicedByCo[0];
 					}
 					catch
 					{
 					}
 					try
 					{
-						_wr.Report.Fields["lblInstalledByPhone1"].Text  = xrs3[1].ToString();
+						_wr.Report.Fields["lblServicedByPhone1"].Text  = mServicedByCo[1];
+					}
+					catch
+					{
+					}
+					
+					try
+					{
+						_wr.Report.Fields["lblInstalledByName"].Text  = mInstalledByCo[0];
+					}
+					catch
+					{
+					}
+					try
+					{
+						_wr.Report.Fields["lblInstalledByPhone1"].Text  = mInstalledByCo[1];
 					}
 					catch
 					{

@@ -21,7 +21,7 @@ public partial class myReports
         myDataAccess data = new myDataAccess(mConnection);
         C1HyperlinkTextAttrs lnkUnVisited = new C1HyperlinkTextAttrs(System.Drawing.Color.Empty, System.Drawing.Color.Empty, false);
         System.Drawing.Font fontTitle = new System.Drawing.Font(mFontName, 12, System.Drawing.FontStyle.Bold);
-        System.Drawing.Font fontCalibri = new System.Drawing.Font(mFontName, 9, System.Drawing.FontStyle.Regular);
+        System.Drawing.Font fontText = new System.Drawing.Font(mFontName, 9, System.Drawing.FontStyle.Regular);
         System.Drawing.Font fontBold = new System.Drawing.Font(mFontName, 10, System.Drawing.FontStyle.Bold);
         System.Drawing.Font fontNormal = new System.Drawing.Font(mFontName, 8, System.Drawing.FontStyle.Regular);
         Report.AllowNonReflowableDocs = true;
@@ -41,7 +41,7 @@ public partial class myReports
 
         RenderTable tblMain = new RenderTable(Report);
         RenderTable tblTitle = new RenderTable(Report);
-        tblTitle.Style.Font = fontCalibri;
+        tblTitle.Style.Font = fontText;
 
         tblTitle.Cols[0].Style.Font = fontBold;
 
@@ -73,7 +73,7 @@ public partial class myReports
 
         if (!mAgency1.Equals("<ALL>"))
         {
-            strSQL = " Agency = '" + quoteSql(mAgency1) + "' AND ";
+            strSQL = " Agency = '" + sqlText(mAgency1) + "' AND ";
         }
 
         string strOrder1 = "";
@@ -121,9 +121,9 @@ public partial class myReports
                 return "";
             }
 
-            string lblAgency = "";
+            string mGroup = "";
 
-            tblMain.Style.Font = fontCalibri;
+            tblMain.Style.Font = fontText;
 
             tblMain.Cols[0].Width = new Unit(1500, UnitTypeEnum.Twip);
             tblMain.Cols[1].Width = new Unit(1000, UnitTypeEnum.Twip);
@@ -148,7 +148,7 @@ public partial class myReports
 
             dAmt = 0;
 
-            string lblActionType = "zxsw3#";
+            string mLastGroup = "zxsw3#";
             bool bFirst = true;
 
             while (dPays.Read())
@@ -161,9 +161,9 @@ public partial class myReports
                 var amount = dPays["Amount"].ToString();
                 var createdDate = dPays["created"].ToString();
 
-                lblAgency = dPays[mLabel].ToString();
+                mGroup = dPays[mLabel].ToString();
 
-                if (!(lblActionType.Equals(lblAgency)))
+                if (!(mLastGroup.Equals(mGroup)))
                 {
                     // if not first payment group, dump last one
                     if (bFirst)
@@ -184,7 +184,7 @@ public partial class myReports
                         tblMain.Cells[iRow, 0].Text = " ";
                         iRow++;
                     }
-                    lblActionType = lblAgency;
+                    mLastGroup = mGroup;
                     tblMain.Rows[iRow].Style.Font = fontBold;
                     tblMain.Cells[iRow, 0].SpanCols = 7;
                     tblMain.Cells[iRow, 0].RenderObject = new RenderText("Order by Date Paid");
@@ -264,7 +264,7 @@ public partial class myReports
 
             Report.NewPage();
             RenderTable tblHeader = new RenderTable(Report);
-            tblHeader.Style.Font = fontCalibri;
+            tblHeader.Style.Font = fontText;
 
             tblHeader.Cols[0].Style.Font = fontBold;
 
@@ -366,12 +366,12 @@ public partial class myReports
     {
         try
         {
-            string mAlarmNo = data.getOneField("SELECT AlarmNo FROM ALARM_RESPONSES WHERE CaseNo = '" + quoteSql(mCaseNo) + "'", false);
-            var reader = data.myDataReader("SELECT * FROM ALARM_RESPONSES WHERE CaseNo = '" + quoteSql(mCaseNo.ToUpper()) + "'");
+            string mAlarmNo = data.getOneField("SELECT AlarmNo FROM ALARM_RESPONSES WHERE CaseNo = '" + sqlText(mCaseNo) + "'", false);
+            var reader = data.myDataReader("SELECT * FROM ALARM_RESPONSES WHERE CaseNo = '" + sqlText(mCaseNo.ToUpper()) + "'");
             if (reader.HasRows)
             {
                 var fontTitle = new System.Drawing.Font(mFontName, 12, System.Drawing.FontStyle.Bold);
-                var fontCalibriSmall = new System.Drawing.Font(mFontName, 9, System.Drawing.FontStyle.Regular);
+                var fontText = new System.Drawing.Font(mFontName, 9, System.Drawing.FontStyle.Regular);
                 var fontBold = new System.Drawing.Font(mFontName, 9, System.Drawing.FontStyle.Bold);
                 var fontNormal = new System.Drawing.Font(mFontName, 8, System.Drawing.FontStyle.Regular);
 
@@ -390,7 +390,7 @@ public partial class myReports
                 RenderTable tblLic = new RenderTable();
 
                 tblReg.Cols[0].Style.Font = fontBold;
-                tblReg.Cols[1].Style.Font = fontCalibriSmall;
+                tblReg.Cols[1].Style.Font = fontText;
 
                 tblReg.Cols[0].Width = 1500;
 
@@ -456,11 +456,11 @@ public partial class myReports
 
                     Report.Body.Children.Add(tblReg);
                     Report.Body.Children.Add(new RenderText("\r\n"));
-                    OleDbDataReader rLic = data.myDataReader("SELECT * FROM ALARM_LICENSES WHERE AlarmNo = '" + quoteSql(mAlarmNo) + "'");
+                    OleDbDataReader rLic = data.myDataReader("SELECT * FROM ALARM_LICENSES WHERE AlarmNo = '" + sqlText(mAlarmNo) + "'");
                     if (rLic.Read())
                     {
                         tblLic.Cols[0].Style.Font = fontBold;
-                        tblLic.Cols[1].Style.Font = fontCalibriSmall;
+                        tblLic.Cols[1].Style.Font = fontText;
 
                         tblLic.Cols[0].Width = 1500;
                         tblLic.Rows[0].Style.BackColor = Color.LightGray;
@@ -495,10 +495,5 @@ public partial class myReports
             throw;
         }
         return "";
-    }
-
-    private static string quoteSql(string value)
-    {
-        return value == null ? null : value.Replace("'", "''");
     }
 }
