@@ -12,63 +12,58 @@ public partial class myReports
     {
         try
         {
-            myDataAccess ds = new myDataAccess(connection);
+            myDataAccess data = new myDataAccess(connection);
             string sAgency = "";
             string sStatus = "";
             string mAgency = "";
             bool mRestricted = false;
-            string dln = "";
+            string sqlACLimit = "";
 
             if (!mACLimit.Equals(""))
             {
-                dln = " " + mACLimit + " AND ";
+                sqlACLimit = " " + mACLimit + " AND ";
             }
             if (!mAgency1.Equals("<ALL>")) {
                 mAgency = " ALARM_ACTIONS.Agency = '" + mAgency1.Replace("'", "''") + "' AND ";
             }
-
-            string s1a;
-            string s1b;
-            s1a = "";
-            s1b = "";
            
-            string s,s1;
-            s1 = "SELECT DISTINCT ALARM_ACTIONS.AlarmNo FROM ALARM_ACTIONS, ALARM_LICENSES WHERE "
-                + s1a + s1b + dln + " ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
+            string sqlAlarmCounts,sqlAccounts;
+            sqlAccounts = "SELECT DISTINCT ALARM_ACTIONS.AlarmNo FROM ALARM_ACTIONS, ALARM_LICENSES WHERE "
+                + sqlACLimit + " ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
                     "AND ALARM_ACTIONS.AlarmCount > 0 AND ALARM_ACTIONS.IgnoreAlarm = 0 AND "
                     + mAgency + " ALARM_ACTIONS.IncidentDate BETWEEN "
-                    + ds.searchDate(dtFrom) + " AND " + ds.searchDate(dtThru);
+                    + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru);
 
 
-            s = "SELECT ALARM_ACTIONS.AlarmCount, COUNT(*) As tCnt, SUM(ALARM_ACTIONS.Charge) As tCharged, " +
+            sqlAlarmCounts = "SELECT ALARM_ACTIONS.AlarmCount, COUNT(*) As tCnt, SUM(ALARM_ACTIONS.Charge) As tCharged, " +
                 "SUM(ALARM_ACTIONS.Charge - ((ALARM_ACTIONS.payment - ALARM_ACTIONS.refund) + ALARM_ACTIONS.adjudication)) as tOwed " +
-                "FROM ALARM_ACTIONS, ALARM_LICENSES WHERE " + s1a + s1b + dln + " ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
+                "FROM ALARM_ACTIONS, ALARM_LICENSES WHERE " + sqlACLimit + " ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
                     "AND ALARM_ACTIONS.AlarmCount > 0 AND ALARM_ACTIONS.IgnoreAlarm = 0 AND "
                     + mAgency + " ALARM_ACTIONS.IncidentDate BETWEEN "
-                    + ds.searchDate(dtFrom) + " AND " + ds.searchDate(dtThru) + " GROUP By ALARM_ACTIONS.AlarmCount ORDER By ALARM_ACTIONS.AlarmCount";
+                    + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) + " GROUP By ALARM_ACTIONS.AlarmCount ORDER By ALARM_ACTIONS.AlarmCount";
 
-            string s7;
+            string sqlDrillDown;
             OleDbDataReader dsLoadReader;
             int totalCaseCount = 0;
 
-            dsLoadReader = ds.myDataReader(s);
+            dsLoadReader = data.myDataReader(sqlAlarmCounts);
             if (dsLoadReader.HasRows)
             {
                 // get total number of cases
-                totalCaseCount = Convert.ToInt32(ds.getOneField("SELECT COUNT(*) As tCnt FROM ALARM_ACTIONS, ALARM_LICENSES WHERE " + s1a + s1b + dln + " ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
+                totalCaseCount = Convert.ToInt32(data.getOneField("SELECT COUNT(*) As tCnt FROM ALARM_ACTIONS, ALARM_LICENSES WHERE " + sqlACLimit + " ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
                     "AND ALARM_ACTIONS.AlarmCount > 0 AND ALARM_ACTIONS.IgnoreAlarm = 0 AND "
                     + mAgency + " ALARM_ACTIONS.IncidentDate BETWEEN "
-                    + ds.searchDate(dtFrom) + " AND " + ds.searchDate(dtThru), true));
+                    + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru), true));
             }
             else
             {
                 dsLoadReader.Close();
                 return "";
             }
-            s7 = "SELECT ALARM_ACTIONS.* FROM ALARM_ACTIONS, ALARM_LICENSES WHERE " + s1a + s1b + dln + " ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
+            sqlDrillDown = "SELECT ALARM_ACTIONS.* FROM ALARM_ACTIONS, ALARM_LICENSES WHERE " + sqlACLimit + " ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
                     "AND ALARM_ACTIONS.AlarmCount > 0 AND ALARM_ACTIONS.IgnoreAlarm = 0 AND "
                     + mAgency + " ALARM_ACTIONS.IncidentDate BETWEEN "
-                    + ds.searchDate(dtFrom) + " AND " + ds.searchDate(dtThru);
+                    + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru);
             // Set the hyperlink attributes
             C1.C1Preview.C1HyperlinkTextAttrs hyperlinkAttrs = new C1.C1Preview.C1HyperlinkTextAttrs(Color.Empty, Color.Empty, false);
 
@@ -121,7 +116,7 @@ public partial class myReports
             table.Cols[3].Width = new C1.C1Preview.Unit(2000, UnitTypeEnum.Twip);
 
             table.Cells[0, 0].Text = "Agency:";
-            table.Cells[0, 1].Text = ds.getAgencyFullName(mAgency1);
+            table.Cells[0, 1].Text = data.getAgencyFullName(mAgency1);
 
             table.Cells[1, 0].Text = "Inc Date From:";
             table.Cells[1, 1].Text = dtFrom;
@@ -193,8 +188,8 @@ public partial class myReports
                     C1.C1Preview.RenderText link = new C1.C1Preview.RenderText(alarmCnt);
                     C1.C1Preview.C1LinkTarget target = new C1.C1Preview.C1LinkTargetUser();
                     link.Hyperlink = new C1.C1Preview.C1Hyperlink(target);
-                    string s7b = s7 + " AND ALARM_ACTIONS.AlarmCount = " + dsLoadReader["AlarmCount"].ToString();
-                    link.Hyperlink.UserData = "AC~" + s7b + "~False Alarms~" + alarmCnt;
+                    string sqlDrillDownCount = sqlDrillDown + " AND ALARM_ACTIONS.AlarmCount = " + dsLoadReader["AlarmCount"].ToString();
+                    link.Hyperlink.UserData = "AC~" + sqlDrillDownCount + "~False Alarms~" + alarmCnt;
                     table1.Cells[row, 1].RenderObject = link;
                 }
                 if (totalCaseCount > 0)
@@ -206,8 +201,8 @@ public partial class myReports
                 {
                     table1.Cells[row, 2].Text = "";
                 }
-                table1.Cells[row, 3].Text = ds.currency(totalCharges);
-                table1.Cells[row, 4].Text = ds.currency(totalOwed);
+                table1.Cells[row, 3].Text = data.currency(totalCharges);
+                table1.Cells[row, 4].Text = data.currency(totalOwed);
                 dGrandOwed = dGrandOwed + Convert.ToDouble(totalOwed);
                 dGrandCharges = dGrandCharges + Convert.ToDouble(totalCharges);
 
@@ -236,8 +231,8 @@ public partial class myReports
             row = row + 1;
 
             table1.Cells[row, 1].Text = totalLicenseCount.ToString();
-            table1.Cells[row, 3].Text = ds.currency(dGrandCharges.ToString());
-            table1.Cells[row, 4].Text = ds.currency(dGrandOwed.ToString());
+            table1.Cells[row, 3].Text = data.currency(dGrandCharges.ToString());
+            table1.Cells[row, 4].Text = data.currency(dGrandOwed.ToString());
             if (dGrandCharges > 0)
             {
                 double p2 = dGrandPaid / dGrandCharges;
@@ -252,7 +247,7 @@ public partial class myReports
             row = row + 1;
 
 
-            dsLoadReader = ds.myDataReader(s1);
+            dsLoadReader = data.myDataReader(sqlAccounts);
             if (dsLoadReader.HasRows)
             {
                 int ct = 0;
@@ -263,7 +258,7 @@ public partial class myReports
                 dsLoadReader.Close();
 
                 int iTotalLicenseCount = 0;
-                iTotalLicenseCount = Convert.ToInt32(ds.getOneField("SELECT COUNT(*) As tCnt FROM ALARM_LICENSES WHERE " + s1a + s1b + " created <= " + ds.searchDate(dtThru), true));
+                iTotalLicenseCount = Convert.ToInt32(data.getOneField("SELECT COUNT(*) As tCnt FROM ALARM_LICENSES WHERE  created <= " + data.searchDate(dtThru), true));
 
                 table1.Cells[row, 0].Text = "Distinct Accounts having False Alarms in the given date range:";
                 table1.Cells[row, 0].SpanCols = 4;
@@ -275,13 +270,13 @@ public partial class myReports
                 table1.Cells[row, 4].Text = iTotalLicenseCount.ToString() + (mRestricted ? " *" : "");
                 row = row + 1;
 
-                int x3 = iTotalLicenseCount - ct;
+                int iNoAlarms = iTotalLicenseCount - ct;
                 table1.Cells[row, 0].Text = "Total Accounts with NO False Alarms in the given date range:";
                 table1.Cells[row, 0].SpanCols = 4;
-                table1.Cells[row, 4].Text = x3.ToString() + (mRestricted ? " *" : "");
+                table1.Cells[row, 4].Text = iNoAlarms.ToString() + (mRestricted ? " *" : "");
                 row = row + 1;
 
-                double p3 = Convert.ToDouble(x3) / Convert.ToDouble(iTotalLicenseCount);
+                double p3 = Convert.ToDouble(iNoAlarms) / Convert.ToDouble(iTotalLicenseCount);
                 table1.Cells[row, 0].Text = "Percentage of Accounts that did NOT have a chargable False Alarm:";
                 table1.Cells[row, 0].SpanCols = 4;
                 table1.Cells[row, 4].Text = p3.ToString("p") + (mRestricted ? " *" : "");
@@ -342,22 +337,22 @@ public partial class myReports
             // Add colors for headers
             table2.Rows[0].Style.BackColor = Color.LightGray;
 
-            string ctx, ctx1, ctx2, ctx4;
+            string sqlDispatch, sqlLocation, sqlClearance, sqlDispatchClearance;
 
             bBlank = true;
             iCount = 0;
             dCharged = 0;
             dOwed = 0;
 
-            ctx = "SELECT ALARM_RESPONSES.IncidentType, COUNT(*) As tCnt, SUM(ALARM_ACTIONS.Charge) As tCharged, " +
+            sqlDispatch = "SELECT ALARM_RESPONSES.IncidentType, COUNT(*) As tCnt, SUM(ALARM_ACTIONS.Charge) As tCharged, " +
                 "SUM(ALARM_ACTIONS.Charge - ((ALARM_ACTIONS.payment - ALARM_ACTIONS.refund) + ALARM_ACTIONS.adjudication)) as tOwed " +
-                "FROM ALARM_ACTIONS, ALARM_LICENSES, ALARM_RESPONSES WHERE " + s1a + s1b + dln +
+                "FROM ALARM_ACTIONS, ALARM_LICENSES, ALARM_RESPONSES WHERE " + sqlACLimit +
                 " ALARM_RESPONSES.CaseNo = ALARM_ACTIONS.CaseNo AND ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
                     "AND ALARM_ACTIONS.AlarmCount > 0 AND ALARM_ACTIONS.IgnoreAlarm = 0 AND "
                     + mAgency + " ALARM_ACTIONS.IncidentDate BETWEEN "
-                    + ds.searchDate(dtFrom) + " AND " + ds.searchDate(dtThru) + " GROUP By ALARM_RESPONSES.IncidentType ORDER By ALARM_RESPONSES.IncidentType";
+                    + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) + " GROUP By ALARM_RESPONSES.IncidentType ORDER By ALARM_RESPONSES.IncidentType";
 
-            dsLoadReader = ds.myDataReader(ctx);
+            dsLoadReader = data.myDataReader(sqlDispatch);
             if (dsLoadReader.HasRows)
             {
                 table2.Cells[row, 0].Text = "Dispatch:";
@@ -370,8 +365,8 @@ public partial class myReports
             {
                 table2.Cells[row, 0].Text = dsLoadReader["IncidentType"].ToString();
                 table2.Cells[row, 1].Text = dsLoadReader["tCnt"].ToString();
-                table2.Cells[row, 2].Text = ds.currency(dsLoadReader["tCharged"].ToString());
-                table2.Cells[row, 3].Text = ds.currency(dsLoadReader["tOwed"].ToString());
+                table2.Cells[row, 2].Text = data.currency(dsLoadReader["tCharged"].ToString());
+                table2.Cells[row, 3].Text = data.currency(dsLoadReader["tOwed"].ToString());
                 iCount += Convert.ToInt32(dsLoadReader["tCnt"].ToString());
                 dblCharged = Convert.ToDouble(dsLoadReader["tCharged"].ToString());
                 dblOwed = Convert.ToDouble(dsLoadReader["tOwed"].ToString());
@@ -410,15 +405,15 @@ public partial class myReports
             iCount = 0;
             dCharged = 0;
             dOwed = 0;
-            ctx2 = "SELECT ALARM_RESPONSES.Clearance, COUNT(*) As tCnt, SUM(ALARM_ACTIONS.Charge) As tCharged, " +
+            sqlClearance = "SELECT ALARM_RESPONSES.Clearance, COUNT(*) As tCnt, SUM(ALARM_ACTIONS.Charge) As tCharged, " +
                 "SUM(ALARM_ACTIONS.Charge - ((ALARM_ACTIONS.payment - ALARM_ACTIONS.refund) + ALARM_ACTIONS.adjudication)) as tOwed " +
-                "FROM ALARM_ACTIONS, ALARM_LICENSES, ALARM_RESPONSES WHERE " + s1a + s1b + dln +
+                "FROM ALARM_ACTIONS, ALARM_LICENSES, ALARM_RESPONSES WHERE " + sqlACLimit +
                 " ALARM_RESPONSES.CaseNo = ALARM_ACTIONS.CaseNo AND ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
                     "AND ALARM_ACTIONS.AlarmCount > 0 AND ALARM_ACTIONS.IgnoreAlarm = 0 AND "
                     + mAgency + " ALARM_ACTIONS.IncidentDate BETWEEN "
-                    + ds.searchDate(dtFrom) + " AND " + ds.searchDate(dtThru) + " GROUP By ALARM_RESPONSES.Clearance ORDER By ALARM_RESPONSES.Clearance";
+                    + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) + " GROUP By ALARM_RESPONSES.Clearance ORDER By ALARM_RESPONSES.Clearance";
 
-            dsLoadReader = ds.myDataReader(ctx2);
+            dsLoadReader = data.myDataReader(sqlClearance);
             if (dsLoadReader.HasRows)
             {
                 table2.Cells[row, 0].Text = "Clearance:";
@@ -430,8 +425,8 @@ public partial class myReports
             {
                 table2.Cells[row, 0].Text = dsLoadReader["Clearance"].ToString();
                 table2.Cells[row, 1].Text = dsLoadReader["tCnt"].ToString();
-                table2.Cells[row, 2].Text = ds.currency(dsLoadReader["tCharged"].ToString());
-                table2.Cells[row, 3].Text = ds.currency(dsLoadReader["tOwed"].ToString());
+                table2.Cells[row, 2].Text = data.currency(dsLoadReader["tCharged"].ToString());
+                table2.Cells[row, 3].Text = data.currency(dsLoadReader["tOwed"].ToString());
                 iCount += Convert.ToInt32(dsLoadReader["tCnt"].ToString());
                 dblCharged = Convert.ToDouble(dsLoadReader["tCharged"].ToString());
                 dblOwed = Convert.ToDouble(dsLoadReader["tOwed"].ToString());
@@ -468,16 +463,16 @@ public partial class myReports
             iCount = 0;
             dCharged = 0;
             dOwed = 0;
-            ctx4 = "SELECT ALARM_RESPONSES.IncidentType + ' / ' + ALARM_RESPONSES.Clearance As tCode, COUNT(*) As tCnt, SUM(ALARM_ACTIONS.Charge) As tCharged, " +
+            sqlDispatchClearance = "SELECT ALARM_RESPONSES.IncidentType + ' / ' + ALARM_RESPONSES.Clearance As tCode, COUNT(*) As tCnt, SUM(ALARM_ACTIONS.Charge) As tCharged, " +
                 "SUM(ALARM_ACTIONS.Charge - ((ALARM_ACTIONS.payment - ALARM_ACTIONS.refund) + ALARM_ACTIONS.adjudication)) as tOwed FROM " +
-                "ALARM_ACTIONS, ALARM_LICENSES, ALARM_RESPONSES WHERE " + s1a + s1b + dln +
+                "ALARM_ACTIONS, ALARM_LICENSES, ALARM_RESPONSES WHERE " + sqlACLimit +
                 " ALARM_RESPONSES.CaseNo = ALARM_ACTIONS.CaseNo AND ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
                     "AND ALARM_ACTIONS.AlarmCount > 0 AND ALARM_ACTIONS.IgnoreAlarm = 0 AND "
                     + mAgency + " ALARM_ACTIONS.IncidentDate BETWEEN "
-                    + ds.searchDate(dtFrom) + " AND " + ds.searchDate(dtThru) +
+                    + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) +
                     " GROUP By ALARM_RESPONSES.IncidentType + ' / ' + ALARM_RESPONSES.Clearance ORDER By ALARM_RESPONSES.IncidentType + ' / ' + ALARM_RESPONSES.Clearance";
 
-            dsLoadReader = ds.myDataReader(ctx4);
+            dsLoadReader = data.myDataReader(sqlDispatchClearance);
             if (dsLoadReader.HasRows)
             {
                 table2.Cells[row, 0].Text = "Dispatch / Clearance:";
@@ -489,8 +484,8 @@ public partial class myReports
             {
                 table2.Cells[row, 0].Text = dsLoadReader["tCode"].ToString();
                 table2.Cells[row, 1].Text = dsLoadReader["tCnt"].ToString();
-                table2.Cells[row, 2].Text = ds.currency(dsLoadReader["tCharged"].ToString());
-                table2.Cells[row, 3].Text = ds.currency(dsLoadReader["tOwed"].ToString());
+                table2.Cells[row, 2].Text = data.currency(dsLoadReader["tCharged"].ToString());
+                table2.Cells[row, 3].Text = data.currency(dsLoadReader["tOwed"].ToString());
                 iCount += Convert.ToInt32(dsLoadReader["tCnt"].ToString());
                 dblCharged = Convert.ToDouble(dsLoadReader["tCharged"].ToString());
                 dblOwed = Convert.ToDouble(dsLoadReader["tOwed"].ToString());
@@ -527,16 +522,16 @@ public partial class myReports
             iCount = 0;
             dCharged = 0;
             dOwed = 0;
-            ctx1 = "SELECT ALARM_LICENSES.LocationType, COUNT(*) As tCnt, SUM(ALARM_ACTIONS.Charge) As tCharged, " +
+            sqlLocation = "SELECT ALARM_LICENSES.LocationType, COUNT(*) As tCnt, SUM(ALARM_ACTIONS.Charge) As tCharged, " +
                 "SUM(ALARM_ACTIONS.Charge - ((ALARM_ACTIONS.payment - ALARM_ACTIONS.refund) + ALARM_ACTIONS.adjudication)) as tOwed " +
-                "FROM ALARM_ACTIONS, ALARM_LICENSES WHERE " + s1a + s1b + dln +
+                "FROM ALARM_ACTIONS, ALARM_LICENSES WHERE " + sqlACLimit +
                 " ALARM_ACTIONS.LicType = 'AR' AND ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " +
                     "AND ALARM_ACTIONS.AlarmCount > 0 AND ALARM_ACTIONS.IgnoreAlarm = 0 AND "
                     + mAgency + " ALARM_ACTIONS.IncidentDate BETWEEN "
-                    + ds.searchDate(dtFrom) + " AND " + ds.searchDate(dtThru) + " GROUP By ALARM_LICENSES.LocationType ORDER By ALARM_LICENSES.LocationType";
+                    + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) + " GROUP By ALARM_LICENSES.LocationType ORDER By ALARM_LICENSES.LocationType";
 
 
-            dsLoadReader = ds.myDataReader(ctx1);
+            dsLoadReader = data.myDataReader(sqlLocation);
             if (dsLoadReader.HasRows)
             {
                 table2.Cells[row, 0].Text = "Location:";
@@ -548,8 +543,8 @@ public partial class myReports
             {
                 table2.Cells[row, 0].Text = dsLoadReader["LocationType"].ToString();
                 table2.Cells[row, 1].Text = dsLoadReader["tCnt"].ToString();
-                table2.Cells[row, 2].Text = ds.currency(dsLoadReader["tCharged"].ToString());
-                table2.Cells[row, 3].Text = ds.currency(dsLoadReader["tOwed"].ToString());
+                table2.Cells[row, 2].Text = data.currency(dsLoadReader["tCharged"].ToString());
+                table2.Cells[row, 3].Text = data.currency(dsLoadReader["tOwed"].ToString());
                 iCount += Convert.ToInt32(dsLoadReader["tCnt"].ToString());
                 dblCharged = Convert.ToDouble(dsLoadReader["tCharged"].ToString());
                 dblOwed = Convert.ToDouble(dsLoadReader["tOwed"].ToString());
