@@ -104,7 +104,7 @@ public partial class myReports
             string[] dtBucket = new string[10];
             DateTime mThruLimit = System.DateTime.Parse("01/01/1900 00:00:01");
 
-            int jx = 0;
+            int iBuckets = 0;
 
 
             while (rd2.Read())
@@ -113,29 +113,29 @@ public partial class myReports
                 int d1 = db.toInt(rd2["iValue2"].ToString());
                 int d2 = db.toInt(rd2["iValue3"].ToString());
 
-                if (jx.Equals(0))
+                if (iBuckets.Equals(0))
                 {
-                    dtFrom1[jx] = System.DateTime.Today;
-                    dtThru1[jx] = System.DateTime.Today.AddDays(-1 * (d1 - 1));
-                    dtBucket[jx] = "0/" + System.Convert.ToString(d1 - 1);
-                    jx++;
+                    dtFrom1[iBuckets] = System.DateTime.Today;
+                    dtThru1[iBuckets] = System.DateTime.Today.AddDays(-1 * (d1 - 1));
+                    dtBucket[iBuckets] = "0/" + System.Convert.ToString(d1 - 1);
+                    iBuckets++;
                 }
 
-                dtFrom1[jx] = System.DateTime.Today.AddDays(-1 * (d1));
+                dtFrom1[iBuckets] = System.DateTime.Today.AddDays(-1 * (d1));
 
                 if (rd2["iValue3"].ToString().Equals("-1"))
                 {
-                    dtThru1[jx] = mThruLimit;
-                    dtBucket[jx] = d1.ToString() + "+";
+                    dtThru1[iBuckets] = mThruLimit;
+                    dtBucket[iBuckets] = d1.ToString() + "+";
                 }
                 else
                 {
-                    dtThru1[jx] = System.DateTime.Today.AddDays(-1 * (d2));
-                    dtBucket[jx] = d1.ToString() + "/" + d2.ToString();
+                    dtThru1[iBuckets] = System.DateTime.Today.AddDays(-1 * (d2));
+                    dtBucket[iBuckets] = d1.ToString() + "/" + d2.ToString();
                 }
 
 
-                jx++;
+                iBuckets++;
             }
 
             rd2.Close();
@@ -144,39 +144,39 @@ public partial class myReports
             // we start with a sort value that is out of range
             string mLoopValue = "2w#4rt";
             string mTemp;
-            string mTemp2;
-            string mTemp3;
-            string mTemp4;
-            string mTemp5;
+            string mRowAgency;
+            string mRowAlarmNo;
+            string mRowLicType;
+            string mRowOwed;
 
             while (rd1.Read())
             {
                 // lets use this as a bookmark value
 
                 mTemp = rd1["Agency"].ToString() + rd1["LicType"].ToString() + rd1["AlarmNo"].ToString();
-                mTemp2 = rd1["Agency"].ToString();
-                mTemp3 = rd1["AlarmNo"].ToString();
-                mTemp4 = rd1["LicType"].ToString();
-                mTemp5 = rd1["tOwed"].ToString();
+                mRowAgency = rd1["Agency"].ToString();
+                mRowAlarmNo = rd1["AlarmNo"].ToString();
+                mRowLicType = rd1["LicType"].ToString();
+                mRowOwed = rd1["tOwed"].ToString();
 
                 if (!mLoopValue.Equals(mTemp))
                 {
 
-                    string mName = db.getLastFirstName(mTemp3, mTemp4);
+                    string mName = db.getLastFirstName(mRowAlarmNo, mRowLicType);
                     mName = mName.Replace("'", "");
                     if (mName.Length > 20)
                     {
                         mName = mName.Substring(0, 20);
                     }
 
-                    mLoopValue = mTemp2 + mTemp4 + mTemp3;
+                    mLoopValue = mRowAgency + mRowLicType + mRowAlarmNo;
 
                     DataRow dtNewRow = dt.NewRow();
 
                     dtNewRow["id"] = System.Guid.NewGuid().ToString();
-                    dtNewRow["Agency"] = mTemp2;
-                    dtNewRow["AlarmNo"] = mTemp3;
-                    dtNewRow["LicType"] = mTemp4;
+                    dtNewRow["Agency"] = mRowAgency;
+                    dtNewRow["AlarmNo"] = mRowAlarmNo;
+                    dtNewRow["LicType"] = mRowLicType;
                     dtNewRow["Name"] = mName;
 
                     dtNewRow["a1"] = 0;
@@ -197,22 +197,22 @@ public partial class myReports
 
                 }
 
-                DateTime myD1;
+                DateTime mLetterDate;
 
-                myD1 = System.DateTime.Parse(rd1["DateLetterSent"].ToString());
+                mLetterDate = System.DateTime.Parse(rd1["DateLetterSent"].ToString());
 
-                for (int mX = 0; mX < jx; mX++)
+                for (int mX = 0; mX < iBuckets; mX++)
                 {
 
-                    string myName = "a" + System.Convert.ToString(mX + 1);
+                    string mColumn = "a" + System.Convert.ToString(mX + 1);
 
                     if (dtThru1[mX].Equals(mThruLimit))
                     {
-                        if (myD1 <= dtFrom1[mX])
+                        if (mLetterDate <= dtFrom1[mX])
                         {
 
                             DataRow[] foundRows;
-                            foundRows = dt.Select("AlarmNo = '" + mTemp3 + "' AND Agency = '" + mTemp2 + "' AND LicType = '" + mTemp4 + "'");
+                            foundRows = dt.Select("AlarmNo = '" + mRowAlarmNo + "' AND Agency = '" + mRowAgency + "' AND LicType = '" + mRowLicType + "'");
 
                             int fRows;
 
@@ -221,25 +221,25 @@ public partial class myReports
                             if (fRows.Equals(1))
                             {
 
-                                foundRows[0][myName] = System.Convert.ToDouble(foundRows[0][myName].ToString()) + System.Convert.ToDouble(mTemp5);
-                                foundRows[0]["totals"] = System.Convert.ToDouble(foundRows[0]["totals"].ToString()) + System.Convert.ToDouble(mTemp5);
+                                foundRows[0][mColumn] = System.Convert.ToDouble(foundRows[0][mColumn].ToString()) + System.Convert.ToDouble(mRowOwed);
+                                foundRows[0]["totals"] = System.Convert.ToDouble(foundRows[0]["totals"].ToString()) + System.Convert.ToDouble(mRowOwed);
                             }
                         }
                     }
                     else
                     {
-                        if (myD1 <= dtFrom1[mX] && myD1 >= dtThru1[mX])
+                        if (mLetterDate <= dtFrom1[mX] && mLetterDate >= dtThru1[mX])
                         {
 
                             DataRow[] foundRows;
-                            foundRows = dt.Select("AlarmNo = '" + mTemp3 + "' AND Agency = '" + mTemp2 + "' AND LicType = '" + mTemp4 + "'");
+                            foundRows = dt.Select("AlarmNo = '" + mRowAlarmNo + "' AND Agency = '" + mRowAgency + "' AND LicType = '" + mRowLicType + "'");
 
 
                             if (foundRows.Count().Equals(1))
                             {
 
-                                foundRows[0][myName] = System.Convert.ToDouble(foundRows[0][myName].ToString()) + System.Convert.ToDouble(mTemp5);
-                                foundRows[0]["totals"] = System.Convert.ToDouble(foundRows[0]["totals"].ToString()) + System.Convert.ToDouble(mTemp5);
+                                foundRows[0][mColumn] = System.Convert.ToDouble(foundRows[0][mColumn].ToString()) + System.Convert.ToDouble(mRowOwed);
+                                foundRows[0]["totals"] = System.Convert.ToDouble(foundRows[0]["totals"].ToString()) + System.Convert.ToDouble(mRowOwed);
                             }
                         }
 
@@ -323,7 +323,7 @@ public partial class myReports
             mt2.Cols[1].Style.TextAlignHorz = AlignHorzEnum.Left;
 
             int jj = 0;
-            for (jj = 0; jj < jx; jj++)
+            for (jj = 0; jj < iBuckets; jj++)
             {
 
                 mt2.Cols[jj + 2].Width = new C1.C1Preview.Unit(1500, UnitTypeEnum.Twip);
@@ -345,7 +345,7 @@ public partial class myReports
             mt2.Cells[0, 0].RenderObject = new C1.C1Preview.RenderText("Account\r\nNumber");
             mt2.Cells[0, 1].RenderObject = new C1.C1Preview.RenderText("Account Name");
 
-            for (jj = 0; jj < jx; jj++)
+            for (jj = 0; jj < iBuckets; jj++)
             {
                 mt2.Cells[0, jj + 2].Text = dtBucket[jj].ToString();
             }
@@ -357,9 +357,9 @@ public partial class myReports
             // at seconds we start line
             int mDataValueRows = 2;
 
-            double[] mTotal = new double[jx + 1];
+            double[] mTotal = new double[iBuckets + 1];
 
-            for (int kk = 0; kk < jx; kk++)
+            for (int kk = 0; kk < iBuckets; kk++)
             {
                 mTotal[kk] = 0;
             }
@@ -368,13 +368,13 @@ public partial class myReports
 
             foreach (DataRow foundData in dt.Select("", "[totals] DESC"))
             {
-                mTemp3 = foundData["AlarmNo"].ToString();
-                mTemp4 = foundData["LicType"].ToString();
+                mRowAlarmNo = foundData["AlarmNo"].ToString();
+                mRowLicType = foundData["LicType"].ToString();
 
-                mt2.Cells[mDataValueRows, 0].Text = mTemp3;
+                mt2.Cells[mDataValueRows, 0].Text = mRowAlarmNo;
                 mt2.Cells[mDataValueRows, 1].Text = foundData["Name"].ToString();
 
-                for (jj = 0; jj < jx; jj++)
+                for (jj = 0; jj < iBuckets; jj++)
                 {
                     mTemp = "a" + System.Convert.ToString(jj + 1);
                     mt2.Cells[mDataValueRows, jj + 2].Text = db.currency(foundData[mTemp].ToString());
@@ -390,7 +390,7 @@ public partial class myReports
             RenderText mText4 = new RenderText("Totals");
 
             mt2.Cells[mDataValueRows, 0].RenderObject = mText4;
-            for (jj = 0; jj <= jx; jj++)
+            for (jj = 0; jj <= iBuckets; jj++)
             {
                 mt2.Cells[mDataValueRows, jj + 2].Text = db.currency(mTotal[jj].ToString());
             }
@@ -529,25 +529,20 @@ public partial class myReports
                         + "FROM ALARM_LICENSES WHERE " + mWhere + " Escrow > 0 " + mSort;
 
 
-            string Account0 = "SELECT COUNT(*) FROM ALARM_LICENSES WHERE " + mWhere + " Escrow > 0";
-
             string mSQL2 = "SELECT AlarmNo, CompanyName, Escrow, StrNum, FullStreet, Suite, City, State, Zip, Phone1, Phone2 "
                          + "FROM ALARM_COMPANIES WHERE " + mWhere + " Escrow > 0 " + mSort2;
 
-            string Account2 = "SELECT COUNT(*) FROM ALARM_COMPANIES WHERE " + mWhere + " Escrow > 0";
+            string mCountSQL2 = "SELECT COUNT(*) FROM ALARM_COMPANIES WHERE " + mWhere + " Escrow > 0";
 
             // open the database
 
             OleDbDataReader rd1 = db.myDataReader(mSQL);
 
-            if (!rd1.HasRows && System.Convert.ToInt32(db.getOneField(Account2, true)) == 0)
+            if (!rd1.HasRows && System.Convert.ToInt32(db.getOneField(mCountSQL2, true)) == 0)
             {
                 rd1.Close();
                 return "";
             }
-
-            // determine numner of records
-            int RowCount1 = System.Convert.ToInt32(db.getOneField(Account0, true));
 
             //--------------------------------------------------------------------------------------
 
@@ -646,18 +641,18 @@ public partial class myReports
 
             Report.Body.Children.Add(mt2);
 
-            int d1 = 0;
-            int c1 = 0;
+            int iCount = 0;
+            int iGrandCount = 0;
             double alarmEscrow = 0;
             double alarmTotalEscrow = 0;
-            double t3 = 0;
-            double t4 = 0;
+            double dOwed = 0;
+            double dGrandOwed = 0;
 
             bool RowDisp = true;
 
-            string mTemp;
-            string mTemp3;
-            string mTemp5;
+            string mName;
+            string mAlarmNo;
+            string mOwed;
 
             C1.C1Preview.RenderText mText;
             C1.C1Preview.C1LinkTarget mR2;
@@ -671,10 +666,10 @@ public partial class myReports
                 while (rd1.Read())
                 {
 
-                    mTemp3 = rd1["AlarmNo"].ToString();
+                    mAlarmNo = rd1["AlarmNo"].ToString();
                     // get the outstanding
 
-                    mTemp5 = db.getOneField("SELECT SUM(Charge - ((payment - refund) + adjudication)) As tOwed FROM ALARM_ACTIONS WHERE Charge > 0 AND isOutstanding <> 0 AND LicType = 'AR' AND AlarmNo = '" + mTemp3.Replace("'", "''") + "'", true);
+                    mOwed = db.getOneField("SELECT SUM(Charge - ((payment - refund) + adjudication)) As tOwed FROM ALARM_ACTIONS WHERE Charge > 0 AND isOutstanding <> 0 AND LicType = 'AR' AND AlarmNo = '" + mAlarmNo.Replace("'", "''") + "'", true);
 
                     RowDisp = true;
 
@@ -689,14 +684,14 @@ public partial class myReports
 
                         if (rd1["FirstName"].ToString().Equals(string.Empty))
                         {
-                            mTemp = rd1["LastName"].ToString();
+                            mName = rd1["LastName"].ToString();
                         }
                         else
                         {
-                            mTemp = rd1["LastName"].ToString() + ", " + rd1["FirstName"].ToString();
+                            mName = rd1["LastName"].ToString() + ", " + rd1["FirstName"].ToString();
                         }
 
-                        mt2.Cells[mDataValueRows, 1].Text = mTemp;
+                        mt2.Cells[mDataValueRows, 1].Text = mName;
 
 
 
@@ -708,17 +703,17 @@ public partial class myReports
 
 
 
-                        mt2.Cells[mDataValueRows, 3].Text = db.currency(mTemp5);
+                        mt2.Cells[mDataValueRows, 3].Text = db.currency(mOwed);
 
-                        t3 = t3 + System.Convert.ToDouble(mTemp5);
-                        t4 = t4 + System.Convert.ToDouble(mTemp5);
+                        dOwed = dOwed + System.Convert.ToDouble(mOwed);
+                        dGrandOwed = dGrandOwed + System.Convert.ToDouble(mOwed);
 
                         alarmEscrow = alarmEscrow + System.Convert.ToDouble(rd1["Escrow"].ToString());
                         alarmTotalEscrow = alarmTotalEscrow + System.Convert.ToDouble(rd1["Escrow"].ToString());
 
-                        d1 = d1 + 1;
+                        iCount = iCount + 1;
 
-                        c1 = c1 + 1;
+                        iGrandCount = iGrandCount + 1;
 
                         mDataValueRows = mDataValueRows + 1;
 
@@ -727,9 +722,9 @@ public partial class myReports
                 }
 
                 mt2.Cells[mDataValueRows, 0].Text = "Totals";
-                mt2.Cells[mDataValueRows, 1].Text = d1.ToString();
+                mt2.Cells[mDataValueRows, 1].Text = iCount.ToString();
                 mt2.Cells[mDataValueRows, 2].Text = db.currency(alarmEscrow.ToString());
-                mt2.Cells[mDataValueRows, 3].Text = db.currency(t3.ToString());
+                mt2.Cells[mDataValueRows, 3].Text = db.currency(dOwed.ToString());
 
                 mt2.Rows[mDataValueRows].Style.Font = tableHeadFont;
 
@@ -748,8 +743,8 @@ public partial class myReports
             {
 
                 alarmEscrow = 0;
-                d1 = 0;
-                t3 = 0;
+                iCount = 0;
+                dOwed = 0;
 
                 mt2.Cells[mDataValueRows, 1].Text = " ";
                 mDataValueRows = mDataValueRows + 1;
@@ -765,10 +760,10 @@ public partial class myReports
                 while (rd1.Read())
                 {
 
-                    mTemp3 = rd1["AlarmNo"].ToString();
+                    mAlarmNo = rd1["AlarmNo"].ToString();
                     // get the outstanding
 
-                    mTemp5 = db.getOneField("SELECT SUM(Charge - ((payment - refund) + adjudication)) As tOwed FROM ALARM_ACTIONS WHERE Charge > 0 AND isOutstanding <> 0 AND LicType = 'AC' AND AlarmNo = '" + mTemp3.Replace("'", "''") + "'", true);
+                    mOwed = db.getOneField("SELECT SUM(Charge - ((payment - refund) + adjudication)) As tOwed FROM ALARM_ACTIONS WHERE Charge > 0 AND isOutstanding <> 0 AND LicType = 'AC' AND AlarmNo = '" + mAlarmNo.Replace("'", "''") + "'", true);
 
                     RowDisp = true;
 
@@ -783,9 +778,9 @@ public partial class myReports
 
 
 
-                        mTemp = rd1["CompanyName"].ToString();
+                        mName = rd1["CompanyName"].ToString();
 
-                        mt2.Cells[mDataValueRows, 1].Text = mTemp;
+                        mt2.Cells[mDataValueRows, 1].Text = mName;
 
 
                         mText2 = new C1.C1Preview.RenderText(db.currency(rd1["Escrow"].ToString()));
@@ -794,17 +789,17 @@ public partial class myReports
                         mText2.Hyperlink.UserData = "EscrowList~AC~" + rd1["AlarmNo"].ToString();
                         mt2.Cells[mDataValueRows, 2].RenderObject = mText2;
 
-                        mt2.Cells[mDataValueRows, 3].Text = db.currency(mTemp5);
+                        mt2.Cells[mDataValueRows, 3].Text = db.currency(mOwed);
 
-                        t3 = t3 + System.Convert.ToDouble(mTemp5);
-                        t4 = t4 + System.Convert.ToDouble(mTemp5);
+                        dOwed = dOwed + System.Convert.ToDouble(mOwed);
+                        dGrandOwed = dGrandOwed + System.Convert.ToDouble(mOwed);
 
                         alarmEscrow = alarmEscrow + System.Convert.ToDouble(rd1["Escrow"].ToString());
                         alarmTotalEscrow = alarmTotalEscrow + System.Convert.ToDouble(rd1["Escrow"].ToString());
 
-                        d1 = d1 + 1;
+                        iCount = iCount + 1;
 
-                        c1 = c1 + 1;
+                        iGrandCount = iGrandCount + 1;
 
                         mDataValueRows = mDataValueRows + 1;
 
@@ -813,9 +808,9 @@ public partial class myReports
                 }
 
             mt2.Cells[mDataValueRows, 0].Text = "Totals";
-            mt2.Cells[mDataValueRows, 1].Text = d1.ToString();
+            mt2.Cells[mDataValueRows, 1].Text = iCount.ToString();
             mt2.Cells[mDataValueRows, 2].Text = db.currency(alarmEscrow.ToString());
-            mt2.Cells[mDataValueRows, 3].Text = db.currency(t3.ToString());
+            mt2.Cells[mDataValueRows, 3].Text = db.currency(dOwed.ToString());
 
             mt2.Rows[mDataValueRows].Style.Font = tableHeadFont;
 
@@ -830,9 +825,9 @@ public partial class myReports
 
             // grand totals of both sections
             mt2.Cells[mDataValueRows, 0].Text = "Grand Totals";
-            mt2.Cells[mDataValueRows, 1].Text = c1.ToString();
+            mt2.Cells[mDataValueRows, 1].Text = iGrandCount.ToString();
             mt2.Cells[mDataValueRows, 2].Text = db.currency(alarmTotalEscrow.ToString());
-            mt2.Cells[mDataValueRows, 3].Text = db.currency(t4.ToString());
+            mt2.Cells[mDataValueRows, 3].Text = db.currency(dGrandOwed.ToString());
 
             mt2.Rows[mDataValueRows].Style.Font = tableHeadFont;
 
