@@ -820,11 +820,11 @@ public partial class myReports
       t9.Rows[i3].Style.Font = fontFooter;
 
       // Payment/Adjustment entries by action type
-      OleDbDataReader sqlIAX2 = null;
+      OleDbDataReader drEntryTypes = null;
       if (!cbxCurrentOnly.Checked && cbxPymtSum3.Checked)
       {
-        sqlIAX2 = data.myDataReader("SELECT DISTINCT ActionType FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " (1=1) ORDER By ActionType");
-        if (sqlIAX2.HasRows)
+        drEntryTypes = data.myDataReader("SELECT DISTINCT ActionType FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " (1=1) ORDER By ActionType");
+        if (drEntryTypes.HasRows)
         {
           i3 += 1;
           t9.Cells[i3, 0].Text = " ";
@@ -835,17 +835,17 @@ public partial class myReports
           t9.Cells[i3, 0].Style.Font = fontBodyBold;
           t9.Cells[i3, 0].SpanCols = 4;
 
-          while (sqlIAX2.Read())
+          while (drEntryTypes.Read())
           {
             i3 += 1;
-            string sqlIA999 = sqlIAX2["ActionType"].ToString();
-            string[] sqlARMods = data.getXXFields("SELECT SUM(Amount) As tPaid, COUNT(*) As tCnt FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " ActionType = '" + sqlIA999.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru), 2);
-            double sqlIAXLicPmt = Convert.ToDouble(data.getOneField("SELECT SUM(Amount) As tPaid FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " ActionType = '" + sqlIA999.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(pFrom) + " AND " + data.searchDate(pThru), true));
-            double sqlIAXLicPmtX = Convert.ToDouble(data.getOneField("SELECT SUM(Amount) As tPaid FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " ActionType = '" + sqlIA999.Replace("'", "''") + "'", true));
-            string ListLink = "SELECT * FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " ActionType = '" + sqlIA999.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) + " ORDER By LicType, AlarmNo";
+            string mEntryType = drEntryTypes["ActionType"].ToString();
+            string[] sqlARMods = data.getXXFields("SELECT SUM(Amount) As tPaid, COUNT(*) As tCnt FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " ActionType = '" + mEntryType.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru), 2);
+            double sqlIAXLicPmt = Convert.ToDouble(data.getOneField("SELECT SUM(Amount) As tPaid FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " ActionType = '" + mEntryType.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(pFrom) + " AND " + data.searchDate(pThru), true));
+            double sqlIAXLicPmtX = Convert.ToDouble(data.getOneField("SELECT SUM(Amount) As tPaid FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " ActionType = '" + mEntryType.Replace("'", "''") + "'", true));
+            string ListLink = "SELECT * FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " ActionType = '" + mEntryType.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) + " ORDER By LicType, AlarmNo";
 
             var linkARMods = new C1LinkTargetUser();
-            var textARMods = new RenderText("   " + sqlIA999)
+            var textARMods = new RenderText("   " + mEntryType)
             {
               Hyperlink = new C1Hyperlink(linkARMods)
             };
@@ -858,7 +858,7 @@ public partial class myReports
             {
               sqlARCol = Convert.ToDouble(sqlARMods[0].ToString());
             }
-            textARMods.Hyperlink.UserData = "AP~" + ListLink + "~" + sqlIA999 + "~" + sqlARMods[1];
+            textARMods.Hyperlink.UserData = "AP~" + ListLink + "~" + mEntryType + "~" + sqlARMods[1];
 
             t9.Cells[i3, 0].RenderObject = textARMods;
             t9.Cells[i3, 1].Text = sqlARCol.ToString("C");
@@ -866,14 +866,14 @@ public partial class myReports
             t9.Cells[i3, 3].Text = sqlIAXLicPmtX.ToString("C");
           }
         }
-        sqlIAX2.Close();
+        drEntryTypes.Close();
       }
 
       // Category 1 entries
       if (!cbxCurrentOnly.Checked && cbxPymtSum1.Checked)
       {
-        sqlIAX2 = data.myDataReader("SELECT DISTINCT PaymentType FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " (1=1) ORDER By PaymentType");
-        if (sqlIAX2.HasRows)
+        drEntryTypes = data.myDataReader("SELECT DISTINCT PaymentType FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " (1=1) ORDER By PaymentType");
+        if (drEntryTypes.HasRows)
         {
           i3 += 1;
           t9.Cells[i3, 0].Text = " ";
@@ -884,20 +884,20 @@ public partial class myReports
           t9.Cells[i3, 0].Style.Font = fontBodyBold;
           t9.Cells[i3, 0].SpanCols = 4;
 
-          while (sqlIAX2.Read())
+          while (drEntryTypes.Read())
           {
             i3 += 1;
-            string sqlIA999 = sqlIAX2["PaymentType"].ToString();
-            string sqlARCount1 = data.getOneField("SELECT COUNT(*) As tCnt FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType = '" + sqlIA999.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru), true);
-            double sqlIAXLicPmt = Convert.ToDouble(data.getOneField("SELECT SUM(Amount) As tPaid FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType = '" + sqlIA999.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru), true));
-            double sqlIAXLicPmtFrom = Convert.ToDouble(data.getOneField("SELECT SUM(Amount) As tPaid FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType = '" + sqlIA999.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(pFrom) + " AND " + data.searchDate(pThru), true));
-            double sqlIAXLicPmtX = Convert.ToDouble(data.getOneField("SELECT SUM(Amount) As tPaid FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType = '" + sqlIA999.Replace("'", "''") + "'", true));
-            string PaymentLink = "SELECT * FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType = '" + sqlIA999.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) + " ORDER By LicType, AlarmNo";
+            string mEntryType = drEntryTypes["PaymentType"].ToString();
+            string sqlARCount1 = data.getOneField("SELECT COUNT(*) As tCnt FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType = '" + mEntryType.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru), true);
+            double sqlIAXLicPmt = Convert.ToDouble(data.getOneField("SELECT SUM(Amount) As tPaid FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType = '" + mEntryType.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru), true));
+            double sqlIAXLicPmtFrom = Convert.ToDouble(data.getOneField("SELECT SUM(Amount) As tPaid FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType = '" + mEntryType.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(pFrom) + " AND " + data.searchDate(pThru), true));
+            double sqlIAXLicPmtX = Convert.ToDouble(data.getOneField("SELECT SUM(Amount) As tPaid FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType = '" + mEntryType.Replace("'", "''") + "'", true));
+            string PaymentLink = "SELECT * FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType = '" + mEntryType.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) + " ORDER By LicType, AlarmNo";
 
             var linkARCount1 = new C1LinkTargetUser();
-            var textARCount1 = new RenderText("   " + sqlIA999)
+            var textARCount1 = new RenderText("   " + mEntryType)
             {
-              Hyperlink = new C1Hyperlink(linkARCount1) { UserData = "AP~" + PaymentLink + "~" + sqlIA999 + "~" + sqlARCount1 },
+              Hyperlink = new C1Hyperlink(linkARCount1) { UserData = "AP~" + PaymentLink + "~" + mEntryType + "~" + sqlARCount1 },
             };
 
             t9.Cells[i3, 0].RenderObject = textARCount1;
@@ -906,15 +906,15 @@ public partial class myReports
             t9.Cells[i3, 3].Text = sqlIAXLicPmtX.ToString("C");
           }
         }
-        sqlIAX2.Close();
+        drEntryTypes.Close();
       }
 
       // Category 2 entries
       if (!cbxCurrentOnly.Checked && cbxPymtSum2.Checked)
       {
-        sqlIAX2 = data.myDataReader("SELECT DISTINCT PaymentType2 FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " (1=1) ORDER By PaymentType2");
+        drEntryTypes = data.myDataReader("SELECT DISTINCT PaymentType2 FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " (1=1) ORDER By PaymentType2");
 
-        if (sqlIAX2.HasRows)
+        if (drEntryTypes.HasRows)
         {
           i3 += 1;
           t9.Cells[i3, 0].Text = " ";
@@ -925,20 +925,20 @@ public partial class myReports
           t9.Cells[i3, 0].Style.Font = fontBodyBold;
           t9.Cells[i3, 0].SpanCols = 4;
 
-          while (sqlIAX2.Read())
+          while (drEntryTypes.Read())
           {
             i3 += 1;
-            string sqlIA999 = sqlIAX2["PaymentType2"].ToString();
-            string sqlARCount2 = data.getOneField("SELECT COUNT(*) As tCnt FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType2 = '" + sqlIA999.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru), true);
-            double sqlIAXLicPmt = Convert.ToDouble(data.getOneField("SELECT SUM(Amount) As tCnt FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType2 = '" + sqlIA999.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru), true));
-            double sqlIAXLicPmtFrom = Convert.ToDouble(data.getOneField("SELECT SUM(Amount) As tCnt FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType2 = '" + sqlIA999.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(pFrom) + " AND " + data.searchDate(pThru), true));
-            double sqlIAXLicPmtX = Convert.ToDouble(data.getOneField("SELECT SUM(Amount) As tCnt FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType2 = '" + sqlIA999.Replace("'", "''") + "'", true));
-            string PaymentLink = "SELECT * FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType2 = '" + sqlIA999.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) + " ORDER By LicType, AlarmNo";
+            string mEntryType = drEntryTypes["PaymentType2"].ToString();
+            string sqlARCount2 = data.getOneField("SELECT COUNT(*) As tCnt FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType2 = '" + mEntryType.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru), true);
+            double sqlIAXLicPmt = Convert.ToDouble(data.getOneField("SELECT SUM(Amount) As tCnt FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType2 = '" + mEntryType.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru), true));
+            double sqlIAXLicPmtFrom = Convert.ToDouble(data.getOneField("SELECT SUM(Amount) As tCnt FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType2 = '" + mEntryType.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(pFrom) + " AND " + data.searchDate(pThru), true));
+            double sqlIAXLicPmtX = Convert.ToDouble(data.getOneField("SELECT SUM(Amount) As tCnt FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType2 = '" + mEntryType.Replace("'", "''") + "'", true));
+            string PaymentLink = "SELECT * FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " PaymentType2 = '" + mEntryType.Replace("'", "''") + "' AND created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) + " ORDER By LicType, AlarmNo";
 
             var linkARCount2 = new C1LinkTargetUser();
-            var textARCount2 = new RenderText("   " + sqlIA999)
+            var textARCount2 = new RenderText("   " + mEntryType)
             {
-              Hyperlink = new C1Hyperlink(linkARCount2) { UserData = "AP~" + PaymentLink + "~" + sqlIA999 + "~" + sqlARCount2 },
+              Hyperlink = new C1Hyperlink(linkARCount2) { UserData = "AP~" + PaymentLink + "~" + mEntryType + "~" + sqlARCount2 },
             };
 
             t9.Cells[i3, 0].RenderObject = textARCount2;
@@ -947,7 +947,7 @@ public partial class myReports
             t9.Cells[i3, 3].Text = sqlIAXLicPmtX.ToString("C");
           }
         }
-        sqlIAX2.Close();
+        drEntryTypes.Close();
       }
 
       // Summary Calculations
