@@ -40,7 +40,7 @@ public class DataLayerTests
             "", "Austin", "TX", "78701", "", "", "", "", 0, "", "", "", "", "2/30/1990", "", "", "", "", "", "", 0, "", "", "", "", ""));
         string mPersonID = data.getOneField("SELECT Person_ID FROM ALARM_RELATED_NAMES WHERE AlarmNo = 'AR200'", true);
         string[] aRow = data.getXXFields("SELECT LastNameMetaPhone, includeBusinessName, FullStreet, ID2Caption FROM ALARM_RELATED_NAMES WHERE Person_ID = " + mPersonID, 4);
-        Assert.Equal(new[] { "NT", "1", "Elm St", "ID Two" }, aRow);
+        Assert.Equal(new[] { "NT", "0", "Elm St", "ID Two" }, aRow);
 
         Assert.False(data.updateRelatedNameRecord(mPersonID, "<Default>", "AR200", "Contact", "AR", "Wright", "Carl", "", "5", "", "Elm", "St", "",
             "", "Austin", "TX", "78701", "", "", "", "", 0, "", "", "", "", "2/30/1990", "", "", "", "", "", "", 0, "", "", "", "", ""));
@@ -107,6 +107,12 @@ public class DataLayerTests
         Bill("AR301", "AR", "3rd False Alarm", "75");
         Assert.Equal("1", data.getOneField("SELECT COUNT(*) FROM ALARM_NOTES", true));
         Assert.Contains("\tAR301\r\nGray, Di", data.getOneField("SELECT Notes FROM ALARM_NOTES", false));
+
+        // a flag set on another agency's permit notifies whom the letter's own agency names
+        AddChange("3rd False Alarm", "NotifyWhoFlag", "lt.cho", "");
+        TestDb.AddPermit(data, "AR302", "Hill", "Flo", "Active", "", "", "Travis");
+        data.addActionRecord("Travis", "AR302", "AR", "3rd False Alarm", "75", "0", "0", "0", true, "C-2", Today, 0, -1, 1, "", "", 0, "", "", "", "", 0, 0, 0);
+        Assert.Contains("\tAR302\r\nHill, Flo", data.getOneField("SELECT Notes FROM ALARM_NOTES WHERE signon = 'lt.cho'", false));
     }
 
     [Fact]
@@ -269,12 +275,14 @@ public class DataLayerTests
         string mOldRtf = @"{\rtf1\ansi Old remark}";
         string mNewRtf = @"{\rtf1\ansi New remark}";
         data.UpdateRecord("INSERT INTO ALARM_COMPANIES (AlarmNo, CompanyName, Phone1, Comments, updated) VALUES ('AC5', 'Delta Co', '555', '" + mNewRtf + "', '12/10/2026')");
-        object[] oOld = new object[] { new object[] { "AC5", "Delta", "555", mOldRtf, new DateTime(2026, 11, 2) } };
+        object[] oOld = new object[] { new object[] { "AC5", "Delta {East}", "555", mOldRtf, new DateTime(2026, 11, 2) } };
         var dNew = data.myDataReader("SELECT AlarmNo, CompanyName, Phone1, Comments, updated FROM ALARM_COMPANIES WHERE AlarmNo = 'AC5'");
         Assert.True(new myAuditTrail(data).compareData(0, "<Default>", "AC5", "AC", "Company", "clerk", oOld, dNew));
-        Assert.False(new myAuditTrail(data).compareData(0, "<Default>", "AC5", "AC", "Company", "clerk", new object[0], data.myDataReader("SELECT AlarmNo FROM ALARM_COMPANIES")));
+        var dFailed = data.myDataReader("SELECT AlarmNo FROM ALARM_COMPANIES");
+        Assert.False(new myAuditTrail(data).compareData(0, "<Default>", "AC5", "AC", "Company", "clerk", new object[0], dFailed));
+        Assert.Throws<InvalidOperationException>(() => dFailed.Read());
         string[] aRow = data.getXXFields("SELECT COUNT(*), MAX(RecordType), MAX(CreatedBy), MAX(Notes) FROM ALARM_TRAIL_AUDIT", 4);
         Assert.Equal(new[] { "1", "Company", "clerk" }, new[] { aRow[0], aRow[1], aRow[2] });
-        Assert.Equal("CompanyName: Delta -> Delta Co\r\nComments: Old remark -> New remark\r\nupdated: 11/2/2026 -> 12/10/2026\r\n", aRow[3]);
+        Assert.Equal("CompanyName: Delta {East} -> Delta Co\r\nComments: Old remark -> New remark\r\nupdated: 11/2/2026 -> 12/10/2026\r\n", aRow[3]);
     }
 }

@@ -265,6 +265,7 @@ public class myDataAccess
         catch (System.Exception ex)
         {
             oResult = null;
+            conn.Close();
         }
         finally
         {
@@ -452,7 +453,6 @@ public class myDataAccess
             string mSQL = q.Append(vals).ToString();
 
             System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection(_connection);
-            conn.Open();
             System.Data.OleDb.OleDbCommand cmd = new System.Data.OleDb.OleDbCommand(mSQL, conn);
             cmd.CommandText = mSQL;
             cmd.Parameters.Add("Agency", System.Data.OleDb.OleDbType.VarChar).Value = Agency;
@@ -523,7 +523,7 @@ public class myDataAccess
 
             cmd.Parameters.Add("LastDelinquentDays", System.Data.OleDb.OleDbType.Numeric).Value = LastDelinquentDays;
 
-            cmd.ExecuteNonQuery();
+            try { conn.Open(); cmd.ExecuteNonQuery(); } finally { conn.Close(); }
 
             cmd.Connection.Close();
             cmd = null;
@@ -553,6 +553,7 @@ public class myDataAccess
                     rstRecords = null;
                 }
             }
+            if (rstRecords == null) { return ""; }
             if (!rstRecords.HasRows)
             {
                 rstRecords.Close();
@@ -751,7 +752,7 @@ public class myDataAccess
                     {
                         System.Data.OleDb.OleDbDataReader values =
                             myDataReader(
-                            "SELECT ChangeFrom FROM LU2_ALARM_LETTERS_CHANGES WHERE Agency = '" + sqlText(Agency) +
+                            "SELECT ChangeFrom FROM LU2_ALARM_LETTERS_CHANGES WHERE Agency = '" + sqlText(sAgency) +
                             "' AND LetterType = '" + sqlText(LetterType) + "' AND ChangeType = 'NotifyWhoFlag'");
 
                         string sNameAddress = getNameAndAddress(AlarmNo, LicType);
@@ -1007,7 +1008,6 @@ public class myDataAccess
             string mSQL = q.Append(vals).ToString();
 
             System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection(_connection);
-            conn.Open();
             System.Data.OleDb.OleDbCommand cmd = new System.Data.OleDb.OleDbCommand(mSQL, conn);
             cmd.CommandText = mSQL;
             cmd.Parameters.Add("Agency", System.Data.OleDb.OleDbType.VarChar).Value = mAgency;
@@ -1110,7 +1110,7 @@ public class myDataAccess
             cmd.Parameters.Add("email", System.Data.OleDb.OleDbType.VarChar).Value = mEmail;
             cmd.Parameters.Add("AlarmType", System.Data.OleDb.OleDbType.VarChar).Value = mAlarmType;
 
-            cmd.ExecuteNonQuery();
+            try { conn.Open(); cmd.ExecuteNonQuery(); } finally { conn.Close(); }
 
             cmd.Connection.Close();
             cmd = null;
@@ -1196,15 +1196,13 @@ public class myDataAccess
             string mSQL = q.Append(vals).ToString();
 
             System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection(_connection);
-            conn.Open();
             System.Data.OleDb.OleDbCommand cmd = new System.Data.OleDb.OleDbCommand(mSQL, conn);
             cmd.CommandText = mSQL;
             cmd.Parameters.Add("Agency", System.Data.OleDb.OleDbType.VarChar).Value = mAgency;
             cmd.Parameters.Add("AlarmNo", System.Data.OleDb.OleDbType.VarChar).Value = mAlarmNo;
             cmd.Parameters.Add("LicType", System.Data.OleDb.OleDbType.VarChar).Value = mLicType;
             cmd.Parameters.Add("PersonType", System.Data.OleDb.OleDbType.VarChar).Value = mPersonType;
-            string sBusinessName = getOneField("SELECT LastName FROM ALARM_LICENSES WHERE AlarmNo = '" + sqlText(mAlarmNo) + "'", false);
-            cmd.Parameters.Add("includeBusinessName", System.Data.OleDb.OleDbType.Integer).Value = (sBusinessName != mLastName ? 1 : 0);
+            cmd.Parameters.Add("includeBusinessName", System.Data.OleDb.OleDbType.Integer).Value = iIncludeBusinessName;
             cmd.Parameters.Add("LastName", System.Data.OleDb.OleDbType.VarChar).Value = mLastName;
             cmd.Parameters.Add("FirstName", System.Data.OleDb.OleDbType.VarChar).Value = mFirstName;
             cmd.Parameters.Add("MI", System.Data.OleDb.OleDbType.VarChar).Value = mMI;
@@ -1248,7 +1246,7 @@ public class myDataAccess
             cmd.Parameters.Add("ID1Caption", System.Data.OleDb.OleDbType.VarChar).Value = mID1Caption;
             cmd.Parameters.Add("ID2Caption", System.Data.OleDb.OleDbType.VarChar).Value = mID2Caption;
 
-            cmd.ExecuteNonQuery();
+            try { conn.Open(); cmd.ExecuteNonQuery(); } finally { conn.Close(); }
 
             cmd.Connection.Close();
             cmd = null;
@@ -1276,7 +1274,6 @@ public class myDataAccess
             if (mLicType.Equals("AC")) { sSQL = "UPDATE ALARM_COMPANIES Set updated = ?, updatedby = ?, Comments = ? where AlarmNo = ?"; sField = "Comments"; }
 
             System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection(_connection);
-            conn.Open();
             System.Data.OleDb.OleDbCommand cmd = new System.Data.OleDb.OleDbCommand(sSQL, conn);
             cmd.CommandText = sSQL;
             cmd.Parameters.Add("updated", System.Data.OleDb.OleDbType.Date).Value = mCurDate;
@@ -1284,7 +1281,7 @@ public class myDataAccess
             cmd.Parameters.Add(sField, System.Data.OleDb.OleDbType.LongVarChar).Value = mNotes;
             cmd.Parameters.Add("AlarmNo", System.Data.OleDb.OleDbType.VarChar).Value = mAlarmNo;
 
-            cmd.ExecuteNonQuery();
+            try { conn.Open(); cmd.ExecuteNonQuery(); } finally { conn.Close(); }
             cmd.Connection.Close();
             cmd = null;
 
@@ -1311,7 +1308,6 @@ public class myDataAccess
                 string mSQL =
                     "UPDATE ALARM_ACTIONS Set ItemizedStatement = ?, Updated = ?, updatedby = ? WHERE InvoiceNo = ?";
                 System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection(_connection);
-                conn.Open();
                 System.Data.OleDb.OleDbCommand cmd = new System.Data.OleDb.OleDbCommand(mSQL, conn);
                 cmd.CommandText = mSQL;
                 cmd.Parameters.Add("ItemizedStatement", System.Data.OleDb.OleDbType.LongVarChar).Value = mComments;
@@ -1319,7 +1315,7 @@ public class myDataAccess
                 cmd.Parameters.Add("updatedby", System.Data.OleDb.OleDbType.VarChar).Value = "Web-Update";
                 cmd.Parameters.Add("InvoiceNo", System.Data.OleDb.OleDbType.Numeric).Value = Convert.ToInt32(mInvoiceNo);
 
-                cmd.ExecuteNonQuery();
+                try { conn.Open(); cmd.ExecuteNonQuery(); } finally { conn.Close(); }
                 cmd.Connection.Close();
                 cmd = null;
 
@@ -1399,7 +1395,6 @@ public class myDataAccess
             string mSQL = q.ToString();
 
             System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection(_connection);
-            conn.Open();
             System.Data.OleDb.OleDbCommand cmd = new System.Data.OleDb.OleDbCommand(mSQL, conn);
             cmd.CommandText = mSQL;
             cmd.Parameters.Add("Agency", System.Data.OleDb.OleDbType.VarChar).Value = mAgency;
@@ -1449,7 +1444,7 @@ public class myDataAccess
             cmd.Parameters.Add("ID2Caption", System.Data.OleDb.OleDbType.VarChar).Value = mID2Caption;
             cmd.Parameters.Add("Person_ID", System.Data.OleDb.OleDbType.Integer).Value = Convert.ToInt32(mRecNo);
 
-            cmd.ExecuteNonQuery();
+            try { conn.Open(); cmd.ExecuteNonQuery(); } finally { conn.Close(); }
 
             cmd.Connection.Close();
             cmd = null;
@@ -1498,7 +1493,6 @@ public class myDataAccess
             string mSQL = q.ToString();
 
             System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection(_connection);
-            conn.Open();
             System.Data.OleDb.OleDbCommand cmd = new System.Data.OleDb.OleDbCommand(mSQL, conn);
             cmd.CommandText = mSQL;
             cmd.Parameters.Add("LastName", System.Data.OleDb.OleDbType.VarChar).Value = mLastName;
@@ -1534,7 +1528,7 @@ public class myDataAccess
             cmd.Parameters.Add("LastNameSoundex", System.Data.OleDb.OleDbType.VarChar).Value = mSoundexCodeLastName;
             cmd.Parameters.Add("AlarmNo", System.Data.OleDb.OleDbType.VarChar).Value = mAlarmNo;
 
-            cmd.ExecuteNonQuery();
+            try { conn.Open(); cmd.ExecuteNonQuery(); } finally { conn.Close(); }
 
             cmd.Connection.Close();
             cmd = null;
@@ -1571,7 +1565,6 @@ public class myDataAccess
             string mSQL = q.ToString();
 
             System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection(_connection);
-            conn.Open();
             System.Data.OleDb.OleDbCommand cmd = new System.Data.OleDb.OleDbCommand(mSQL, conn);
             cmd.CommandText = mSQL;
             cmd.Parameters.Add("LastName", System.Data.OleDb.OleDbType.VarChar).Value = mLastName;
@@ -1599,7 +1592,7 @@ public class myDataAccess
             cmd.Parameters.Add("LastNameSoundex", System.Data.OleDb.OleDbType.VarChar).Value = mSoundexCodeLastName;
             cmd.Parameters.Add("person_ID", System.Data.OleDb.OleDbType.VarChar).Value = mPersonID;
 
-            cmd.ExecuteNonQuery();
+            try { conn.Open(); cmd.ExecuteNonQuery(); } finally { conn.Close(); }
 
             cmd.Connection.Close();
             cmd = null;
@@ -1764,7 +1757,6 @@ public class myDataAccess
             string mSQL = q.Append(vals).ToString();
 
             System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection(_connection);
-            conn.Open();
             System.Data.OleDb.OleDbCommand cmd = new System.Data.OleDb.OleDbCommand(mSQL, conn);
             cmd.CommandText = mSQL;
             cmd.Parameters.Add("Agency", System.Data.OleDb.OleDbType.VarChar).Value = Agency;
@@ -1775,7 +1767,7 @@ public class myDataAccess
             cmd.Parameters.Add("created", System.Data.OleDb.OleDbType.Date).Value = created;
             cmd.Parameters.Add("Notes", System.Data.OleDb.OleDbType.LongVarChar).Value = notes;
 
-            cmd.ExecuteNonQuery();
+            try { conn.Open(); cmd.ExecuteNonQuery(); } finally { conn.Close(); }
             cmd.Connection.Close();
             cmd = null;
 
@@ -1799,7 +1791,6 @@ public class myDataAccess
             string mSQL = "UPDATE ALARM_NOTES Set Notes = ? " + sDt + sAssignTo + " WHERE AutoCount1 = ?";
 
             System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection(_connection);
-            conn.Open();
             System.Data.OleDb.OleDbCommand cmd = new System.Data.OleDb.OleDbCommand(mSQL, conn);
             cmd.CommandText = mSQL;
 
@@ -1811,7 +1802,7 @@ public class myDataAccess
             if (!mNewDate.Equals(string.Empty)) { cmd.Parameters.Add("ReminderDate", System.Data.OleDb.OleDbType.Date).Value = Convert.ToDateTime(mNewDate); }
             if (!mNewAssignTo.Equals(string.Empty)) { cmd.Parameters.Add("signon", System.Data.OleDb.OleDbType.VarChar).Value = mNewAssignTo; }
             cmd.Parameters.Add("AutoCount1", System.Data.OleDb.OleDbType.Numeric).Value = Convert.ToInt32(mAutoCount1);
-            cmd.ExecuteNonQuery();
+            try { conn.Open(); cmd.ExecuteNonQuery(); } finally { conn.Close(); }
             cmd.Connection.Close();
             cmd = null;
 
@@ -1972,7 +1963,6 @@ public class myDataAccess
             string mSQL = q.Append(vals).ToString();
 
             System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection(connectionString1);
-            conn.Open();
 
             System.Data.OleDb.OleDbCommand cmd = new System.Data.OleDb.OleDbCommand();
             
@@ -1992,7 +1982,7 @@ public class myDataAccess
             cmd.Parameters.Add("CheckNo", System.Data.OleDb.OleDbType.VarChar).Value = CheckNo;
             cmd.Parameters.Add("createdby", System.Data.OleDb.OleDbType.VarChar).Value = mSignon;
             
-            cmd.ExecuteNonQuery();
+            try { conn.Open(); cmd.ExecuteNonQuery(); } finally { conn.Close(); }
             cmd.Connection.Close();
             cmd = null;
 
@@ -2013,11 +2003,10 @@ public class myDataAccess
     {
         string q = "UPDATE MainSettings Set NumberOfQuestions = ?, PassingScore = ?";
         System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + mPath + ";Persist Security Info=False");
-        conn.Open();
         System.Data.OleDb.OleDbCommand cmd = new System.Data.OleDb.OleDbCommand(q, conn);
         cmd.Parameters.Add("NumberOfQuestions", System.Data.OleDb.OleDbType.Double).Value = Convert.ToDouble(mQuestions);
         cmd.Parameters.Add("PassingScore", System.Data.OleDb.OleDbType.Double).Value = Convert.ToDouble(mPassing);
-        cmd.ExecuteNonQuery();
+        try { conn.Open(); cmd.ExecuteNonQuery(); } finally { conn.Close(); }
         cmd.Connection.Close();
         cmd = null;
 
@@ -2047,7 +2036,6 @@ public class myDataAccess
             string mSQL = q.Append(vals).ToString();
 
             System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + mPath + ";Persist Security Info=False");
-            conn.Open();
 
             System.Data.OleDb.OleDbCommand cmd = new System.Data.OleDb.OleDbCommand(mSQL, conn);
             cmd.Parameters.Add("Question", System.Data.OleDb.OleDbType.VarChar).Value = mQuestion;
@@ -2063,7 +2051,7 @@ public class myDataAccess
             cmd.Parameters.Add("Answer10", System.Data.OleDb.OleDbType.VarChar).Value = mAnswer10;
             cmd.Parameters.Add("CorrectResponse", System.Data.OleDb.OleDbType.Integer).Value = Convert.ToInt16(mCorrectOne);
 
-            cmd.ExecuteNonQuery();
+            try { conn.Open(); cmd.ExecuteNonQuery(); } finally { conn.Close(); }
             cmd.Connection.Close();
             cmd = null;
 
@@ -2084,10 +2072,9 @@ public class myDataAccess
         {
             string mSQL = "DELETE FROM FalseAlarmQuestions WHERE AutoCount1 = ?";
             System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + mPath + ";Persist Security Info=False");
-            conn.Open();
             System.Data.OleDb.OleDbCommand cmd = new System.Data.OleDb.OleDbCommand(mSQL, conn);
             cmd.Parameters.Add("AutoCount1", System.Data.OleDb.OleDbType.Integer).Value = Convert.ToInt32(mAutoCount1);
-            cmd.ExecuteNonQuery();
+            try { conn.Open(); cmd.ExecuteNonQuery(); } finally { conn.Close(); }
             cmd.Connection.Close();
             cmd = null;
             conn.Close();
@@ -2123,7 +2110,6 @@ public class myDataAccess
             string mSQL = q.ToString();
 
             System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + mPath + ";Persist Security Info=False");
-            conn.Open();
             System.Data.OleDb.OleDbCommand cmd = new System.Data.OleDb.OleDbCommand(mSQL, conn);
             cmd.Parameters.Add("Question", System.Data.OleDb.OleDbType.VarChar).Value = mQuestion;
             cmd.Parameters.Add("Answer1", System.Data.OleDb.OleDbType.VarChar).Value = mAnswer1;
@@ -2139,7 +2125,7 @@ public class myDataAccess
             cmd.Parameters.Add("CorrectResponse", System.Data.OleDb.OleDbType.Integer).Value = Convert.ToInt16(mCorrectOne);
             cmd.Parameters.Add("AutoCount1", System.Data.OleDb.OleDbType.Integer).Value = Convert.ToInt16(mAutoCount1);
 
-            cmd.ExecuteNonQuery();
+            try { conn.Open(); cmd.ExecuteNonQuery(); } finally { conn.Close(); }
             cmd.Connection.Close();
             cmd = null;
             conn.Close();
@@ -2297,7 +2283,6 @@ public class myDataAccess
             string mSQL = q.Append(vals).ToString();
 
             System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection(_connection);
-            conn.Open();
             System.Data.OleDb.OleDbCommand cmd = new System.Data.OleDb.OleDbCommand(mSQL, conn);
             cmd.CommandText = mSQL;
             cmd.CommandTimeout = 6000;
@@ -2311,7 +2296,7 @@ public class myDataAccess
             cmd.Parameters.Add("CreatedBy", System.Data.OleDb.OleDbType.VarChar).Value = Signon;
             cmd.Parameters.Add("Notes", System.Data.OleDb.OleDbType.LongVarChar).Value = Notes;
           
-            cmd.ExecuteNonQuery();
+            try { conn.Open(); cmd.ExecuteNonQuery(); } finally { conn.Close(); }
             cmd.Connection.Close();
             cmd = null;
 

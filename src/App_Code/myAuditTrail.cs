@@ -22,6 +22,7 @@ public class myAuditTrail
 	public bool compareData( int iInvoiceNo, string Agency, string AlarmNo, string LicType, string mType, string Signon, object [] oOld1, System.Data.OleDb.OleDbDataReader dNew)
 	{
 		bool bRet = true;
+		System.Windows.Forms.RichTextBox objRTB = new System.Windows.Forms.RichTextBox();
 		try
 		{
 			oOld = oOld1;
@@ -29,7 +30,6 @@ public class myAuditTrail
 			object [] Old;
 			StringBuilder Log = new StringBuilder("");
 			int i=0;
-			System.Windows.Forms.RichTextBox objRTB = new System.Windows.Forms.RichTextBox();
 			while (drNew.Read())
 			{
 				Old = (object [])oOld[i];
@@ -38,12 +38,12 @@ public class myAuditTrail
 				{
 					string OldRow = Old == null || Old[j] == null ? "" : Old[j].ToString();
 					string NewRow = drNew[j].ToString();
-					if (OldRow.IndexOf("{") > -1)
+					if (OldRow.StartsWith("{\\rtf"))
 					{
 						objRTB.Rtf = OldRow;
 						OldRow = objRTB.Text;
 					}
-					if (NewRow.IndexOf("{") > -1)
+					if (NewRow.StartsWith("{\\rtf"))
 					{
 						objRTB.Rtf = NewRow;
 						NewRow = objRTB.Text;
@@ -70,6 +70,11 @@ public class myAuditTrail
 		catch
 		{
 			bRet = false;
+		}
+		finally
+		{
+			if (drNew != null) { drNew.Close(); }
+			objRTB.Dispose();
 		}
 		return bRet;
 	}
