@@ -72,6 +72,7 @@ public class ReportTests
         data.UpdateRecord("UPDATE ALARM_LICENSES Set Bankrupt = -1 WHERE AlarmNo = 'AR2'");
         string mText = Text(reports.delinquentAccounts("<ALL>", Ago(30), Today, mFile, data.connection));
         Assert.Contains("AR1 / Active | Brown, Cy / 100 N Main St / Austin, TX 78701", mText);
+        Assert.Contains("Outstanding >=: | $1.00", mText);
         Assert.Contains("Outstanding (Given Date Range) | $105.00 / Outstanding (Grand Total) | $105.00 / False Alarms (Given Date Range) | 2", mText);
         Assert.DoesNotContain("AR2", mText);
         Assert.ThrowsAny<Exception>(() => reports.delinquentAccounts("<ALL>", Ago(30), Today, mMissing, data.connection));
@@ -143,7 +144,7 @@ public class ReportTests
         data.UpdateRecord("INSERT INTO LU2_VALUES (Agency, Search1, Search2, iValue2, iValue3) VALUES ('<Default>', 'AutoProcess', 'Delinquents', 30, 59)");
         data.UpdateRecord("INSERT INTO LU2_VALUES (Agency, Search1, Search2, iValue2, iValue3) VALUES ('<Default>', 'AutoProcess', 'Delinquents', 60, -1)");
         data.UpdateRecord("UPDATE ALARM_ACTIONS Set DateLetterSent = '" + Ago(45) + "' WHERE InvoiceNo = " + mInvoiceB);
-        data.UpdateRecord("UPDATE ALARM_ACTIONS Set DateLetterSent = '" + Ago(90) + "' WHERE InvoiceNo = " + mInvoiceC);
+        data.UpdateRecord("UPDATE ALARM_ACTIONS Set DateLetterSent = '" + Ago(90) + "', Agency = 'St. John''s' WHERE InvoiceNo = " + mInvoiceC);
         string mText = Text(reports.AgingReport("<ALL>", "", "", mFile, data.connection));
         Assert.Contains("Account / Number | Account Name | 0/29 | 30/59 | 60+ | Total", mText);
         Assert.Contains("AR1 | Brown, Cy | $30.00 | $75.00 | $0.00 | $105.00\r\nAR2 | Gray, Di | $0.00 | $0.00 | $50.00 | $50.00", mText);
@@ -186,6 +187,9 @@ public class ReportTests
         Assert.Contains("Business | 1 | 0 | 1\r\n           Residential | 1 | 0 | 1\r\n           Total | 2 | 0 | 2", mText);
         Assert.Contains("Escrow Credit (1) | $15.00", mText);
         Assert.Contains("Other Collections: (" + Pct(15.0 / 35) + ") (" + Pct(0) + ") (" + Pct(15.0 / 35) + ") | $15.00 | $0.00 | $15.00", mText);
+        // every charge appealed, while payments stand
+        data.UpdateRecord("UPDATE ALARM_ACTIONS Set Adjudication = Charge");
+        Assert.DoesNotContain("invoices charged |   | " + Pct(20.0 / 0), Text(reports.WorkloadSnapshot(Ago(30), Today, "<ALL>", data, data.connection, mFile)));
         Assert.ThrowsAny<Exception>(() => reports.WorkloadSnapshot(Ago(30), Today, "<ALL>", data, data.connection, mMissing));
     }
 
@@ -218,6 +222,7 @@ public class ReportTests
         Assert.Contains("Business | 1st False Alarm | 1 | $50.00 | $0.00 | $50.00", mText);
         Assert.DoesNotContain("limited to events with a charge", mText);
         Assert.Contains("Permitting-related actions limited to events with a charge > 0", Text(reports.alarmsByDispatch("<ALL>", Ago(30), Today, mFile, data.connection, "Y")));
+        Assert.ThrowsAny<Exception>(() => reports.alarmsByDispatch("<ALL>", Ago(30), Today, mMissing, data.connection, ""));
     }
 
     [Fact]
@@ -266,6 +271,7 @@ public class ReportTests
         Assert.Contains("Responsible Party: | Knight, Carl | Ph1 (512) 555-0111", mText);
         Assert.Contains("Key Holder: | Wright, Eve | Ph1 (512) 555-0122", mText);
         Assert.Equal("", reports.doRegistration("AR", "", data, mFile));
+        Assert.Equal("", reports.doRegistration("AR", "AR9", data, mFile));
         Assert.ThrowsAny<Exception>(() => reports.doRegistration("AR", "AR1", data, mMissing));
     }
 

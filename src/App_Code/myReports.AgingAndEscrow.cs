@@ -27,6 +27,7 @@ public partial class myReports
         string Where2 = "";
         string Where3 = "";
 
+        OleDbDataReader rd1 = null;
         try
         {
             db = new myDataAccess(mConnection);
@@ -70,7 +71,7 @@ public partial class myReports
 
             // open the database
 
-            OleDbDataReader rd1 = db.myDataReader(mSQL);
+            rd1 = db.myDataReader(mSQL);
 
             if (!rd1.HasRows)
             {
@@ -212,7 +213,7 @@ public partial class myReports
                         {
 
                             DataRow[] foundRows;
-                            foundRows = dt.Select("AlarmNo = '" + mRowAlarmNo + "' AND Agency = '" + mRowAgency + "' AND LicType = '" + mRowLicType + "'");
+                            foundRows = dt.Select("AlarmNo = '" + mRowAlarmNo.Replace("'", "''") + "' AND Agency = '" + mRowAgency.Replace("'", "''") + "' AND LicType = '" + mRowLicType.Replace("'", "''") + "'");
 
                             int fRows;
 
@@ -232,7 +233,7 @@ public partial class myReports
                         {
 
                             DataRow[] foundRows;
-                            foundRows = dt.Select("AlarmNo = '" + mRowAlarmNo + "' AND Agency = '" + mRowAgency + "' AND LicType = '" + mRowLicType + "'");
+                            foundRows = dt.Select("AlarmNo = '" + mRowAlarmNo.Replace("'", "''") + "' AND Agency = '" + mRowAgency.Replace("'", "''") + "' AND LicType = '" + mRowLicType.Replace("'", "''") + "'");
 
 
                             if (foundRows.Count().Equals(1))
@@ -410,6 +411,7 @@ public partial class myReports
         }
         catch (Exception)
         {
+            if (rd1 != null) { rd1.Close(); }
             throw;
         }
     }
@@ -521,6 +523,7 @@ public partial class myReports
             mWhere = " Agency = '" + mAgency1.Replace("'", "''") + "' AND ";
         }
 
+        OleDbDataReader rd1 = null;
         try
         {
             // let's get the alarm license stuff
@@ -536,7 +539,7 @@ public partial class myReports
 
             // open the database
 
-            OleDbDataReader rd1 = db.myDataReader(mSQL);
+            rd1 = db.myDataReader(mSQL);
 
             if (!rd1.HasRows && System.Convert.ToInt32(db.getOneField(mCountSQL2, true)) == 0)
             {
@@ -841,6 +844,7 @@ public partial class myReports
         }
         catch (Exception)
         {
+            if (rd1 != null) { rd1.Close(); }
             throw;
         }
     }

@@ -10,6 +10,7 @@ public partial class myReports
 {
     public string alarmStats(string mAgency1, string dtFrom, string dtThru, string mPDFPath, string connection, string mACLimit)
     {
+        OleDbDataReader dsLoadReader = null;
         try
         {
             myDataAccess data = new myDataAccess(connection);
@@ -43,7 +44,6 @@ public partial class myReports
                     + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) + " GROUP By ALARM_ACTIONS.AlarmCount ORDER By ALARM_ACTIONS.AlarmCount";
 
             string sqlDrillDown;
-            OleDbDataReader dsLoadReader;
             int totalCaseCount = 0;
 
             dsLoadReader = data.myDataReader(sqlAlarmCounts);
@@ -586,6 +586,7 @@ public partial class myReports
         }
         catch (Exception)
         {
+            if (dsLoadReader != null) { dsLoadReader.Close(); }
             throw;
         }
     }

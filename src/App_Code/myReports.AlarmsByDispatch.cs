@@ -16,6 +16,7 @@ using System.Windows.Forms;
 
 public partial class myReports {
     public String alarmsByDispatch(string mAgency1, string dtFrom, string dtThru, string mPDFPath, String connection, string mACLimit) {
+        OleDbDataReader dr = null;
         try {
             myDataAccess myData = new myDataAccess(connection);
             System.Windows.Forms.ListView myList = new System.Windows.Forms.ListView();
@@ -25,7 +26,6 @@ public partial class myReports {
                 mAgency = " Agency = '" + mAgency1.Replace("'", "''") + "' AND ";
             }
 
-            OleDbDataReader dr;
             System.Windows.Forms.ListViewItem op;
 
             dr = myData.myDataReader("SELECT Agency, Text1, Notes from LU2_VALUES WHERE " + mAgency + " Search1 = 'DispatchCodes' ORDER By Text1");
@@ -35,8 +35,8 @@ public partial class myReports {
                     op.SubItems.Add(dr["Text1"].ToString());
                     op.SubItems.Add(dr["Notes"].ToString());
                 }
-                dr.Close();
             }
+            dr.Close();
 
             System.Windows.Forms.CheckBox chkIgnored = new System.Windows.Forms.CheckBox();
             System.Windows.Forms.CheckBox chkPermitting = new System.Windows.Forms.CheckBox();
@@ -680,7 +680,8 @@ public partial class myReports {
 
             return mPDFPath;
         } catch (Exception) {
-            return "";
+            if (dr != null) { dr.Close(); }
+            throw;
         }
     }
 }

@@ -24,9 +24,10 @@ public partial class myReports
         string mOutstanding = "1";
         mSql = "SELECT Agency, AlarmNo, LicType, SUM(Charge - ((payment - refund) + adjudication)) As tOwed, COUNT(*) As tCnt FROM ALARM_ACTIONS WHERE " + mGroupBy + mWhere + mDateRange + " Charge > 0 AND IsOutstanding <> 0 GROUP By Agency, LicType, AlarmNo HAVING SUM(Charge - ((payment - refund) + adjudication)) >= " + mOutstanding + " ORDER By Agency, LicType, AlarmNo";
 
+        OleDbDataReader mRead = null;
+        OleDbDataReader mcRead = null;
         try
         {
-            OleDbDataReader mRead;
             mRead = mdac.myDataReader(mSql);
 
             if (!mRead.HasRows)
@@ -81,6 +82,7 @@ public partial class myReports
             tbl1.Cells[2, 1].Text = dtThru;
 
             tbl1.Cells[3, 0].Text = "Outstanding >=:";
+            tbl1.Cells[3, 1].Text = mdac.currency(mOutstanding);
             int RowCnt = 4;
 
             tbl1.Cells[RowCnt, 0].Text = "Bankrupt:";
@@ -172,7 +174,6 @@ public partial class myReports
                     tbl5.Cols[3].Style.TextAlignHorz = AlignHorzEnum.Right;
                     tbl5.Cols[4].Style.TextAlignHorz = AlignHorzEnum.Right;
 
-                    OleDbDataReader mcRead;
                     mcRead = mdac.myDataReader("SELECT InvoiceNo, LetterType, DateLetterSent, Charge, (Charge - ((payment - refund) + Adjudication)) As tOwed FROM ALARM_ACTIONS WHERE " + mGroupBy + " AlarmNo = '" + mAlarmNoSql + "' AND LicType = '" + mLicTypeSql + "' AND Charge > 0 AND IsOutstanding <> 0 AND DateLetterSent BETWEEN " + mdac.searchDate(dtFrom) + " AND " + mdac.searchDate(dtThru) + " ORDER By InvoiceNo");
                     int crRow = 0;
                     double tThisOnesOwe = 0.00;
@@ -247,6 +248,8 @@ public partial class myReports
         }
         catch (Exception ex)
         {
+            if (mcRead != null) { mcRead.Close(); }
+            if (mRead != null) { mRead.Close(); }
             throw;
         }
     }

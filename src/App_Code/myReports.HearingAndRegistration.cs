@@ -85,6 +85,7 @@ public partial class myReports
                 tblAR.Cells[7, 0].Text = "\r\n";
                 Report.Body.Children.Add(tblAR);
             }
+            drAR.Close();
             OleDbDataReader drA = data.myDataReader("SELECT Charge, Payment, Refund, InvoiceNo FROM ALARM_ACTIONS WHERE HearingNo = " + mHearingNo);
             double totCharge = 0, totPayment = 0, totRefund = 0;
             if (drA.Read())
@@ -135,6 +136,7 @@ public partial class myReports
                 tblEnforce.Cells[5, 0].Text = "\r\n";
                 Report.Body.Children.Add(tblEnforce);
             }
+            drEnforce.Close();
 
             drA = data.myDataReader("SELECT * FROM ALARM_HEARINGS_INVOICES WHERE HearingNumber = " + mHearingNo + " ORDER By AutoCount1");
 
@@ -174,8 +176,8 @@ public partial class myReports
                     rowCnt++;
                 }
                 Report.Body.Children.Add(tblLin);
-                drA.Close();
             }
+            drA.Close();
             // End render
             Report.EndDoc();
             Report.Generate(RefreshModeEnum.NoRefresh);
@@ -381,9 +383,10 @@ public partial class myReports
                     Report.EndDoc();
                     Report.Generate(RefreshModeEnum.NoRefresh);
                     Report.Export(mPath);
+                    return mPath;
                 }
                 dr.Close();
-                return mPath;
+                return "";
 
             }
             catch (Exception ex)

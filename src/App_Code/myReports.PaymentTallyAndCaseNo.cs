@@ -84,10 +84,14 @@ public partial class myReports
 
         double dAmt = 0;
 
+        OleDbDataReader dCats = null;
+        OleDbDataReader dPays = null;
+        OleDbDataReader rCat1 = null;
+        OleDbDataReader rCat2 = null;
         try
         {
             // populate category array
-            OleDbDataReader dCats = data.myDataReader("SELECT DISTINCT MacroGroup FROM LU2_ALARM_LETTERS ORDER By MacroGroup");
+            dCats = data.myDataReader("SELECT DISTINCT MacroGroup FROM LU2_ALARM_LETTERS ORDER By MacroGroup");
 
             string[] cats = new string[100];
 
@@ -113,7 +117,7 @@ public partial class myReports
             totCats[iCnt - 1].amount = 0.00;
 
             ///////////////////// main section
-            OleDbDataReader dPays = data.myDataReader("SELECT Agency, InvoiceNo, ActionType, PaymentType, Amount, AlarmNo, LicType, created, createdBy, CheckNo FROM ALARM_PAYMENTS WHERE " + strActionType + strShare + strSQL + strCategory + " " + mLabel + " BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) + " ORDER By " + strOrder1 + strOrder2);
+            dPays = data.myDataReader("SELECT Agency, InvoiceNo, ActionType, PaymentType, Amount, AlarmNo, LicType, created, createdBy, CheckNo FROM ALARM_PAYMENTS WHERE " + strActionType + strShare + strSQL + strCategory + " " + mLabel + " BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) + " ORDER By " + strOrder1 + strOrder2);
 
             if (!dPays.HasRows)
             {
@@ -294,8 +298,6 @@ public partial class myReports
             tblMain.Rows[iRow].Style.Font = fontBold;
             iRow += 1;
 
-            OleDbDataReader rCat1 = null;
-            OleDbDataReader rCat2 = null;
             rCat1 = data.myDataReader("SELECT PaymentType, SUM(Amount) As tTotal FROM ALARM_PAYMENTS WHERE Amount <> 0 AND " + strActionType + strShare + strSQL + strCategory + " created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) + " GROUP By PaymentType ORDER By PaymentType");
             rCat2 = data.myDataReader("SELECT PaymentType2, SUM(Amount) As tTotal FROM ALARM_PAYMENTS WHERE Amount <> 0 AND " + strActionType + strShare + strSQL + strCategory + " created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) + " GROUP By PaymentType2 ORDER By PaymentType2");
 
@@ -356,6 +358,10 @@ public partial class myReports
         }
         catch (Exception)
         {
+            if (rCat2 != null) { rCat2.Close(); }
+            if (rCat1 != null) { rCat1.Close(); }
+            if (dPays != null) { dPays.Close(); }
+            if (dCats != null) { dCats.Close(); }
             throw;
         }
     }

@@ -10,6 +10,8 @@ public partial class myReports
 {
     public string topOffenders(string mAgency1, string dtFrom, string dtThru, string mPDFFile, string mConnection, string mMinimum, string mSearchType, string mACLimit, string mLocationType, bool bDetails)
     {
+        OleDbDataReader rdr = null;
+        OleDbDataReader r1 = null;
         try
         {
             string sLocationType = "";
@@ -39,7 +41,7 @@ public partial class myReports
                 sqlStmt = "SELECT ALARM_ACTIONS.AlarmNo, ALARM_ACTIONS.LicType, ALARM_LICENSES.Agency, Count(ALARM_ACTIONS.CaseNo) As tCnt, SUM(ALARM_ACTIONS.charge) as TCharged, SUM(Charge - ((Payment - Refund) + Adjudication)) As tOwed FROM ALARM_ACTIONS, ALARM_LICENSES WHERE ALARM_ACTIONS.AlarmNo = ALARM_LICENSES.AlarmNo " + sAgency + sLocationType + sqlIgnore + " AND " + mACLimit + " AND ALARM_ACTIONS.incidentDate BETWEEN '" + sFrom + "' AND '" + sThru + "' GROUP by ALARM_ACTIONS.alarmNo, ALARM_ACTIONS.LicType, ALARM_LICENSES.Agency HAVING Count(ALARM_ACTIONS.CaseNo) >= " + sMinimum + " ORDER BY Count(ALARM_ACTIONS.CaseNo) DESC";
             }
             myDataAccess data = new myDataAccess(mConnection);
-            OleDbDataReader rdr = data.myDataReader(sqlStmt);
+            rdr = data.myDataReader(sqlStmt);
             if (!rdr.HasRows)
             {
                 rdr.Close();
@@ -118,7 +120,7 @@ public partial class myReports
                 string cAddress = "";
                 string cPhones = "";
                 string sAlarmNo = rdr["AlarmNo"].ToString();
-                OleDbDataReader r1 = data.myDataReader("SELECT LastName, FirstName, StrNum, FullStreet, Suite, City, State, Zip, PhoneCaptions, Phone1, Phone2 FROM ALARM_LICENSES WHERE AlarmNo = '" + sAlarmNo.Replace("'", "''") + "'");
+                r1 = data.myDataReader("SELECT LastName, FirstName, StrNum, FullStreet, Suite, City, State, Zip, PhoneCaptions, Phone1, Phone2 FROM ALARM_LICENSES WHERE AlarmNo = '" + sAlarmNo.Replace("'", "''") + "'");
                 if (r1.Read())
                 {
                     if (r1["FirstName"].ToString().Equals(string.Empty))
@@ -262,6 +264,8 @@ public partial class myReports
         }
         catch (Exception)
         {
+            if (r1 != null) { r1.Close(); }
+            if (rdr != null) { rdr.Close(); }
             throw;
         }
     }

@@ -10,6 +10,8 @@ public partial class myReports
 {
     public string topOffendersOld(string mAgency1, string dtFrom, string dtThru, string mPDFFile, string mConnection, string mMinimum, string mSearchType, string mACLimit, string mLocationType)
     {
+        OleDbDataReader dr = null;
+        OleDbDataReader dr1 = null;
         try
         {
             myDataAccess d = new myDataAccess(mConnection);
@@ -53,7 +55,7 @@ public partial class myReports
                 " GROUP by ALARM_ACTIONS.alarmNo, ALARM_ACTIONS.LicType, ALARM_LICENSES.Agency " +
                 "HAVING Count(ALARM_ACTIONS.CaseNo) " + mSearchType + " " + mMinimum + 
                 " ORDER BY Count(ALARM_ACTIONS.CaseNo) DESC";
-            OleDbDataReader dr = d.myDataReader(sqlStmt);
+            dr = d.myDataReader(sqlStmt);
 
             // exit if no records
             if (!dr.HasRows)
@@ -147,7 +149,6 @@ public partial class myReports
             int colorRow = 0;
 
             // sql stmt to get license info
-            OleDbDataReader dr1;
             sqlStmt = "SELECT LastName, FirstName FROM ALARM_LICENSES WHERE AlarmNo = '<isNo>'";
             string myAlarmNo;
             while (dr.Read())
@@ -245,6 +246,8 @@ public partial class myReports
         }
         catch (Exception e)
         {
+            if (dr1 != null) { dr1.Close(); }
+            if (dr != null) { dr.Close(); }
             throw;
         }
     }

@@ -26,6 +26,9 @@ public partial class myReports
       return "";
     }
 
+    OleDbDataReader rs = null;
+    OleDbDataReader drEntryTypes = null;
+    OleDbDataReader rsx = null;
     try
     {
       string mPerformFilter = "";
@@ -528,7 +531,7 @@ public partial class myReports
 
       if (!sqlLocTypes.Equals(""))
       {
-        OleDbDataReader rs = data.myDataReader(sqlLocTypes);
+        rs = data.myDataReader(sqlLocTypes);
         if (rs.HasRows)
         {
           t9.Cells[i3, 0].Text = "           Location Breakdown (date created)";
@@ -820,7 +823,6 @@ public partial class myReports
       t9.Rows[i3].Style.Font = fontFooter;
 
       // Payment/Adjustment entries by action type
-      OleDbDataReader drEntryTypes = null;
       if (!cbxCurrentOnly.Checked && cbxPymtSum3.Checked)
       {
         drEntryTypes = data.myDataReader("SELECT DISTINCT ActionType FROM ALARM_PAYMENTS WHERE " + sqlPymtJmp + " (1=1) ORDER By ActionType");
@@ -1089,7 +1091,7 @@ public partial class myReports
 
         var sqlIAXD = "SELECT DISTINCT ALARM_ACTIONS.LetterType, SUM(ALARM_PAYMENTS.Amount) As tPaid, COUNT(*) As tCnt FROM ALARM_PAYMENTS, ALARM_ACTIONS WHERE " + sqlPymtJmp + " ALARM_ACTIONS.InvoiceNo = ALARM_PAYMENTS.InvoiceNo AND (ALARM_ACTIONS.IncidentDate Is Null) AND ALARM_PAYMENTS.ActionType IN ('Payment', 'Escrow Credit') AND (NOT ALARM_ACTIONS.LetterType IN (SELECT LetterType FROM LU2_ALARM_LETTERS WHERE LetterUse IN ('AR Status','AC Status'))) AND ALARM_PAYMENTS.created BETWEEN " + data.searchDate(dtFrom) + " AND " + data.searchDate(dtThru) + " GROUP By ALARM_ACTIONS.LetterType ORDER By ALARM_ACTIONS.LetterType";
 
-        OleDbDataReader rsx = data.myDataReader(sqlIAXD);
+        rsx = data.myDataReader(sqlIAXD);
 
         if (rsx.HasRows)
         {
@@ -1316,7 +1318,7 @@ public partial class myReports
       t11.Cells[i2, 0].Text = "Collections rate to date for date range of invoices charged";
       t11.Cells[i2, 1].Text = " ";
 
-      if (ia[5].Equals(0.0))
+      if (ia[5].Equals(0.0) || ia[4].Equals(0.0))
       {
         t11.Cells[i2, 2].Text = "0.00%";
       }
@@ -1403,7 +1405,7 @@ public partial class myReports
       t11.Cells[i2, 0].Text = "Collections rate to date for date range of invoices charged";
       t11.Cells[i2, 1].Text = " ";
 
-      if (ib[5].Equals(0.0))
+      if (ib[5].Equals(0.0) || ib[4].Equals(0.0))
       {
         t11.Cells[i2, 2].Text = "0.00%";
       }
@@ -1490,7 +1492,7 @@ public partial class myReports
       t11.Cells[i2, 0].Text = "Collections rate to date for date range of invoices charged";
       t11.Cells[i2, 1].Text = " ";
 
-      if (ic[5].Equals(0.0))
+      if (ic[5].Equals(0.0) || ic[4].Equals(0.0))
       {
         t11.Cells[i2, 2].Text = "0.00%";
       }
@@ -1510,6 +1512,9 @@ public partial class myReports
 
     catch (Exception)
     {
+      if (rsx != null) { rsx.Close(); }
+      if (drEntryTypes != null) { drEntryTypes.Close(); }
+      if (rs != null) { rs.Close(); }
       throw;
     }
   }
