@@ -6,6 +6,7 @@ public class RegFormTests
 {
     private readonly myDataAccess data = TestDb.Create();
     private readonly string mFile = Path.Combine(Path.GetTempPath(), "form-" + Guid.NewGuid().ToString("N") + ".pdf");
+    private readonly string mMissing = Path.Combine(Path.GetTempPath(), "no-folder-" + Guid.NewGuid().ToString("N"), "form.pdf");
     private static readonly string mForms = TestDb.SchemaFile("RegistrationForms.xml");
 
     public RegFormTests()
@@ -29,23 +30,27 @@ public class RegFormTests
         Assert.Contains("lblContactType1: Key Holder\r\nlblContactLastName1: Wright", mText);
         Assert.Contains("lblContactPhone11: (512) 555-0122", mText);
         Assert.Contains("lblMonitoredByName: Acme Alarms\r\nlblMonitoredByPhone1: (512) 555-0900\r\nlblSoldByName: \r\n", mText);
+        Assert.ThrowsAny<Exception>(() => new myReports().RegistrationForm("AR1", "AR", mMissing, data.connection, mForms, "DefaultARForm"));
     }
 
     [Fact]
     public void CompanyFormIsFilledFromTheCompany()
     {
         myRegForm mForm = new myRegForm(data, mForms, "DefaultACForm");
+        Assert.True(mForm.bIsReady);
         Assert.Equal(mFile, mForm.generateForm("AC1", "AC", mFile));
         string mText = File.ReadAllText(mFile);
         Assert.Contains("lblCompanyName: Acme Alarms\r\nlblStrNum: 9\r\nlblFullStreet: Commerce Dr", mText);
         Assert.Contains("lblAC_CurrentStatus: Active", mText);
         Assert.Contains("lblRPLastName: \r\n", mText);
+        Assert.ThrowsAny<Exception>(() => mForm.generateForm("AC1", "AC", mMissing));
     }
 
     [Fact]
     public void NextPageFallsBackToTheDefaultForms()
     {
         myRegForm mForm = new myRegForm(data, mForms, "");
+        Assert.False(mForm.bIsReady);
         Assert.Equal("DefaultARForm2", mForm.getNextPage("AR", ""));
         Assert.Equal("", mForm.getNextPage("AR", "DefaultARForm2"));
         Assert.Equal("", mForm.getNextPage("AC", ""));

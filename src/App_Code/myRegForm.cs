@@ -18,6 +18,7 @@ using System.Data.OleDb;
 			{
                 _wr = new C1.Web.C1WebReport.C1WebReport();
                 _wr.Report.Load(mXMLPath, mFileName);
+                bIsReady = true;
 			}
 			catch(Exception)
 			{
@@ -72,9 +73,9 @@ using System.Data.OleDb;
 		
 		public string generateForm(string mAlarmNo,string mLicType,string mPDFFile)
 		{
+            OleDbDataReader dr = null;
             try
             {
-               	OleDbDataReader dr;
 				string mMonitoredBy;
 				string mSoldBy;
 				string mInstalledBy;
@@ -577,9 +578,9 @@ using System.Data.OleDb;
             }
             catch(Exception)
             {
+				if (dr != null) { dr.Close(); }
+				throw;
 			}
-			
-			return "";
 		}
 		
 	}

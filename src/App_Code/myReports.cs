@@ -363,8 +363,7 @@ public partial class myReports
         }
         catch (Exception)
         {
+            throw;
         }
-
-        return "";
     }
 }
