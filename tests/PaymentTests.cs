@@ -66,6 +66,7 @@ public class PaymentTests : IClassFixture<GatewayFixture>
         myAuthorizeNet mGate = f.AuthorizeNet2;
         Assert.False(mGate.SendRequest(BadCard, "12" + NextYear, "75.00", "Brown", "Cy", "", "", "", "", "12", "AR1", "123"));
         Assert.Equal("6 The credit card number is invalid.", mGate.Error);
+        Assert.Equal("ResponseCode = 3 ResponseReason = 6 - The credit card number is invalid.", mGate.toString);
         Assert.Equal("", mGate.TransactionCode);
         Assert.False(mGate.SendRequest(GoodCard, "01" + LastYear, "75.00", "Brown", "Cy", "", "", "", "", "12", "AR1", "123"));
         Assert.Equal("8 The credit card has expired.", mGate.Error);

@@ -84,6 +84,7 @@ public class myAuthorizeNet
 			param.Add("x_first_name", mFirstName);
 			param.Add("x_last_name", mLastName);
 			param.Add("x_address", mAddress);
+			param.Add("x_city", mCity);
 			param.Add("x_state", mState);
 			param.Add("x_zip", mZip);
 			string postbackString = "";
@@ -120,7 +121,7 @@ public class myAuthorizeNet
 			{
 				_TransactionCode = "";
 				_Error = results[2].ToString() + " " + results[3].ToString();
-				_Results = "ResponseCode = " + results[0] + " ResponseReason = " + results[3] + " - " + results[3];
+				_Results = "ResponseCode = " + results[0] + " ResponseReason = " + results[2] + " - " + results[3];
 				return false;
 			}
 			#endregion

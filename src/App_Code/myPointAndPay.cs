@@ -184,12 +184,12 @@ using System.Data;
             HttpWebResponse response = (HttpWebResponse)request.GetResponse();
             if (response.StatusCode != HttpStatusCode.OK)
             {
+                response.Close();
                 throw new Exception(String.Format("HTTP status code \"{0}\" returned from server", response.StatusCode));
             }
             System.IO.StreamReader reader = new System.IO.StreamReader(response.GetResponseStream(), encoding);
-            result = reader.ReadToEnd();
-            reader.Close();
-            response.Close();
+            try { result = reader.ReadToEnd(); }
+            finally { reader.Close(); response.Close(); }
 
             // Return Server result 
             return result;
