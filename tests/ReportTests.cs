@@ -272,6 +272,8 @@ public class ReportTests
         Assert.Contains("Key Holder: | Wright, Eve | Ph1 (512) 555-0122", mText);
         Assert.Equal("", reports.doRegistration("AR", "", data, mFile));
         Assert.Equal("", reports.doRegistration("AR", "AR9", data, mFile));
+        data.UpdateRecord("UPDATE ALARM_LICENSES Set Comments = 'Gate {side}' WHERE AlarmNo = 'AR1'");
+        Assert.Contains("Comments | Gate {side}", Text(reports.doRegistration("AR", "AR1", data, mFile)));
         Assert.ThrowsAny<Exception>(() => reports.doRegistration("AR", "AR1", data, mMissing));
     }
 

@@ -278,7 +278,7 @@ public partial class myReports
                     
                     // Need to convert RTF to Text
                     string mCmts = dr["Comments"].ToString();
-                    if (mCmts.IndexOf("}") > -1)
+                    if (mCmts.StartsWith("{\\rtf"))
                     {
                         RichTextBox mRTB = new RichTextBox();
                         mRTB.Rtf = mCmts;
